@@ -1,0 +1,28 @@
+using ABB.Robotics.RobotStudio.Stations;
+using ValleTia.GUISupport;
+using System.Windows.Forms;
+
+namespace ValleTia.ObjectToolControls
+{
+    /// <summary>
+    /// Ties a joint's slider and label to that joint's type and index.
+    /// </summary>
+    internal struct JointData
+    {
+        public SliderEx slider;
+        public Label label;
+        public ABB.Robotics.RobotStudio.Stations.JointType type;
+        /// <summary>
+        /// Index of the joint this slider drives.
+        /// </summary>
+        public int jointIndex;
+
+        public JointData(ValleTia.GUISupport.SliderEx s, Label l, ABB.Robotics.RobotStudio.Stations.JointType t, int j)
+        {
+            this.slider = s;
+            this.label = l;
+            this.type = t;
+            this.jointIndex = j;
+        }
+    }
+}
