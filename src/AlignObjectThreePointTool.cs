@@ -117,6 +117,37 @@ namespace ValleTia.ObjectToolControls
 				temporaryGfx.Add( gfx.TemporaryGraphics.DrawLine( to1, to3, 2.0, Color.White ) );
 		}
 
+		/// <summary>
+		/// Moves each selected object with a transform by to * inverse(from), where from and to are
+		/// the frames through the three "from" and the three "to" points.
+		/// </summary>
+		protected override void Execute()
+		{
+			Matrix4 rcsMatrix = refCoordSys.Current.Transform.GlobalMatrix;
+			Matrix4 rcsInverse = rcsMatrix.Inverse();
+			Matrix4 from = Matrix4.FromTwoPointXY( rcsMatrix.MultiplyPoint( positionControl1.Value ),
+				rcsMatrix.MultiplyPoint( positionControl3.Value ), rcsMatrix.MultiplyPoint( positionControl5.Value ) );
+			Matrix4 to = Matrix4.FromTwoPointXY( rcsMatrix.MultiplyPoint( positionControl2.Value ),
+				rcsMatrix.MultiplyPoint( positionControl4.Value ), rcsMatrix.MultiplyPoint( positionControl6.Value ) );
+			Matrix4 move = to * from.Inverse();
+
+			foreach( object o in selectedObjects )
+			{
+				IHasTransform iht = o as IHasTransform;
+				if( iht == null )
+					continue;
+
+				Matrix4 oldMat = iht.Transform.GlobalMatrix;
+				Matrix4 newMat = move * oldMat;
+				// An unchecked axis keeps the object's coordinate along that axis of the reference.
+				Vector3 oldPos = rcsInverse.MultiplyPoint( oldMat.Translation );
+				Vector3 newPos = rcsInverse.MultiplyPoint( newMat.Translation );
+				newMat.Translation = rcsMatrix.MultiplyPoint( new Vector3( checkBoxX.Checked ? newPos.x : oldPos.x,
+					checkBoxY.Checked ? newPos.y : oldPos.y, checkBoxZ.Checked ? newPos.z : oldPos.z ) );
+				iht.Transform.GlobalMatrix = newMat;
+			}
+		}
+
 		protected override bool ValidateToolControl()
 		{
 			// At least one axis must be selected, otherwise there is nothing to align.

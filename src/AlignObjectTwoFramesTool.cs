@@ -198,6 +198,19 @@ namespace ValleTia.ObjectToolControls
             _tmpGfx.Clear();
         }
 
+        /// <summary>
+        /// The transform that placing moves or measures: a work object's object frame, a tool
+        /// data's frame, or the object's own transform; null for anything else.
+        /// </summary>
+        private Transform GetObjectTransform(object obj)
+        {
+            if (obj is RsWorkObject)
+                return ((RsWorkObject)obj).ObjectFrame;
+            if (obj is RsToolData)
+                return ((RsToolData)obj).Frame;
+            return (obj as IHasTransform)?.Transform;
+        }
+
         #endregion // helper methods
 
         #region Component Designer generated code

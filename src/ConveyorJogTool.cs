@@ -166,7 +166,7 @@ namespace ValleTia.ObjectToolControls
                     .OfType<RsWorkObject>()
                     .Where(wobj => wobj.UserFrameMechanicalUnit == Connection.MechanicalUnitName
                         && wobj.GetUserFrameFollowObject() != null);
-                wobjSelector.Items.AddRange(workObjects.ToList());
+                wobjSelector.Items.AddRange(workObjects.ToArray());
 
                 // The previous choice is kept first, then the last one remembered for this
                 // connection. A lone candidate is picked automatically.
@@ -186,7 +186,7 @@ namespace ValleTia.ObjectToolControls
         {
             var connection = Connection;
             connectionSelector.Items.Clear();
-            connectionSelector.Items.AddRange(_cnv.Layout.ConveyorConnections.ToList());
+            connectionSelector.Items.AddRange(_cnv.Layout.ConveyorConnections.ToArray());
 
             // The same preference order as for work objects applies, with the first connection as
             // the fallback.

@@ -60,8 +60,8 @@ namespace ValleTia.ObjectToolControls
                     Logger.AddMessage(new LogMessage(string.Format(ObjectToolResource.FRAME_CREATED, uniqueName)));
 
                     // Clear selection and select the new frame.
-                    Selection.SelectedObjects.Clear();
-                    Selection.SelectedObjects.Add(frame);
+                    ABB.Robotics.RobotStudio.Selection.SelectedObjects.Clear();
+                    ABB.Robotics.RobotStudio.Selection.SelectedObjects.Add(frame);
 
                     // Set UCS
                     if (checkBox1.Checked) 

@@ -116,6 +116,24 @@ namespace ValleTia.ObjectToolControls
       return directionControl.Value.SquareLength() > 0 || orientationControl.Value.SquareLength() > 0;
     }
 
+    /// <summary>
+    /// Every selected object with a transform is offset in its own reference, in one undo step.
+    /// </summary>
+    protected override async void Execute()
+    {
+      await CreateUndo();
+
+      foreach (var selObj in selectedObjects)
+      {
+        var hasTransform = selObj as IHasTransform;
+        if (hasTransform != null)
+        {
+          SetRefCoordSysTransforms(selObj);
+          ApplyPosition(hasTransform.Transform);
+        }
+      }
+    }
+
     private void ApplyPosition(Transform trf)
     {
       trf.GlobalMatrix = GetGlobalResult(trf);

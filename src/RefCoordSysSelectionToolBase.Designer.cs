@@ -3,6 +3,7 @@ namespace ValleTia.ObjectToolControls
   using System;
   using System.Collections;
   using System.Collections.Generic;
+  using System.Collections.ObjectModel;
   using System.Windows.Forms;
 
   using ABB.Robotics.Math;
@@ -34,7 +35,7 @@ namespace ValleTia.ObjectToolControls
     private Station currentStation;
 
     protected List<TemporaryGraphic> temporaryGfx = new List<TemporaryGraphic>();
-    protected ArrayList selectedObjects = new ArrayList();
+    protected Collection<object> selectedObjects = new Collection<object>();
 
     #endregion
 
@@ -270,6 +271,7 @@ namespace ValleTia.ObjectToolControls
         return;
       }
       this.Execute();
+      EndUndo();
       if (referenceCombo.SelectedItem == localRefCoordSys)
       {
         referenceCombo.RefCoordSys = refCoordSys;

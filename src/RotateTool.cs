@@ -362,9 +362,8 @@ namespace ValleTia.ObjectToolControls
                 return;
             }
 
-            // Only changes to the first selected object refresh the panel; an empty selection
-            // makes this index fail.
-            if (e.ChangedObject != selectedObjects[0])
+            // Only changes to the first selected object refresh the panel.
+            if (selectedObjects.Count == 0 || e.ChangedObject != selectedObjects[0])
             {
                 return;
             }

@@ -210,6 +210,28 @@ namespace ValleTia.ObjectToolControls
 
 		
 
+		/// <summary>
+		/// Enabled when at least one object is selected and every selected object has a transform
+		/// and is not a frame owned by a tool.
+		/// </summary>
+		private static void cmdPlaceObjects_Handler(UpdateCommandUIEventArgs e)
+		{
+			if (Project.ActiveProject == null)
+				return;
+
+			object[] objs = Selection.SelectedObjects.ToArray();
+			if (objs.Length == 0)
+				return;
+
+			foreach (object o in objs)
+			{
+				if (!(o is IHasTransform) || (o is Frame && IsFrameOwnedByTool(o as Frame)))
+					return;
+			}
+
+			e.Enabled = true;
+		}
+
 		private static void cmdAlignTargetsByFrame_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
 		{
 			if (Project.ActiveProject == null)
