@@ -105,51 +105,31 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         public double MinValue
         {
             get => _min;
-            set
-            {
-                _min = value;
-                SetValue(_value);
-            }
+            set { _min = value; SetValue(_value); }
         }
 
         public double MaxValue
         {
             get => _max;
-            set
-            {
-                _max = value;
-                SetValue(_value);
-            }
+            set { _max = value; SetValue(_value); }
         }
 
         public BuiltinQuantity Quantity
         {
             get => _quantity;
-            set
-            {
-                _quantity = value;
-                ShowValue();
-            }
+            set { _quantity = value; ShowValue(); }
         }
 
         public string LabelText
         {
             get => _labelText;
-            set
-            {
-                _labelText = value ?? "";
-                ShowValue();
-            }
+            set { _labelText = value ?? ""; ShowValue(); }
         }
 
         public bool ShowLabel
         {
             get => _showLabel;
-            set
-            {
-                _showLabel = value;
-                PerformLayout();
-            }
+            set { _showLabel = value; PerformLayout(); }
         }
 
         public bool ReadOnly
@@ -262,51 +242,31 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         public BuiltinQuantity LabelQuantity
         {
             get => _quantity;
-            set
-            {
-                _quantity = value;
-                ShowValue();
-            }
+            set { _quantity = value; ShowValue(); }
         }
 
         public string LabelText
         {
             get => _labelText;
-            set
-            {
-                _labelText = value ?? "";
-                ShowValue();
-            }
+            set { _labelText = value ?? ""; ShowValue(); }
         }
 
         public int NumTextBoxes
         {
             get => _numBoxes;
-            set
-            {
-                _numBoxes = System.Math.Max(1, System.Math.Min(3, value));
-                PerformLayout();
-            }
+            set { _numBoxes = System.Math.Max(1, System.Math.Min(3, value)); PerformLayout(); }
         }
 
         public bool ShowLabel
         {
             get => _showLabel;
-            set
-            {
-                _showLabel = value;
-                PerformLayout();
-            }
+            set { _showLabel = value; PerformLayout(); }
         }
 
         public bool VerticalLayout
         {
             get => _vertical;
-            set
-            {
-                _vertical = value;
-                PerformLayout();
-            }
+            set { _vertical = value; PerformLayout(); }
         }
 
         public bool ReadOnly

@@ -69,41 +69,25 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         public bool ShowApplyButton
         {
             get => _showApply;
-            set
-            {
-                _showApply = value;
-                UpdateButtons();
-            }
+            set { _showApply = value; UpdateButtons(); }
         }
 
         public bool ShowCreateButton
         {
             get => _showCreate;
-            set
-            {
-                _showCreate = value;
-                UpdateButtons();
-            }
+            set { _showCreate = value; UpdateButtons(); }
         }
 
         public bool ShowClearButton
         {
             get => _showClear;
-            set
-            {
-                _showClear = value;
-                UpdateButtons();
-            }
+            set { _showClear = value; UpdateButtons(); }
         }
 
         public bool ShowCloseButton
         {
             get => _showClose;
-            set
-            {
-                _showClose = value;
-                UpdateButtons();
-            }
+            set { _showClose = value; UpdateButtons(); }
         }
 
         /// <summary>Removes the panel from its host and disposes it.</summary>
