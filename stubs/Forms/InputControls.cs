@@ -198,7 +198,8 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         private readonly string[] _shown = new string[3];
         private readonly Label _label = new Label();
         private Vector3 _value;
-        private BuiltinQuantity _quantity;
+        private readonly BuiltinQuantity _quantity;   // the values' quantity: a position is a length whatever its label says
+        private BuiltinQuantity _labelQuantity;
         private int _numBoxes = 3;
         private bool _showLabel = true;
         private bool _vertical;
@@ -206,7 +207,7 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
 
         protected Vector3Control(BuiltinQuantity quantity)
         {
-            _quantity = quantity;
+            _quantity = _labelQuantity = quantity;
             for (int i = 0; i < 3; i++)
             {
                 int index = i;
@@ -241,8 +242,8 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
 
         public BuiltinQuantity LabelQuantity
         {
-            get => _quantity;
-            set { _quantity = value; ShowValue(); }
+            get => _labelQuantity;
+            set { _labelQuantity = value; ShowValue(); }
         }
 
         public string LabelText
@@ -299,7 +300,7 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
                 _shown[i] = InputSupport.ToDisplay(_quantity, v[i]);
                 _boxes[i].Text = _shown[i];
             }
-            _label.Text = InputSupport.LabelWithUnit(_labelText, _quantity);
+            _label.Text = InputSupport.LabelWithUnit(_labelText, _labelQuantity);
         }
 
         private void Commit(int index)

@@ -20,6 +20,7 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
     public class ObjectSelectionControl : UserControl
     {
         private readonly ComboBox _combo;
+        private readonly Label _label = new Label();
         private readonly List<Type> _validTypes = new List<Type>();
         private readonly List<ProjectObject> _scopes = new List<ProjectObject>();
         private ProjectObject _selected;
@@ -34,6 +35,9 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
             _combo.DropDown += (s, e) => Fill();
             _combo.SelectedIndexChanged += Combo_SelectedIndexChanged;
             Controls.Add(_combo);
+            _label.Dock = DockStyle.Top;
+            _label.Visible = false;
+            Controls.Add(_label);
             Size = new System.Drawing.Size(200, _combo.PreferredHeight);
             InitialText = "";
         }
@@ -47,6 +51,12 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         public bool AutoSelectNextControl { get; set; }
 
         public string InitialText { get; set; }   // kept only
+
+        public string LabelText
+        {
+            get => _label.Text;
+            set { _label.Text = value; _label.Visible = !string.IsNullOrEmpty(value); }
+        }
 
         public bool ReadOnly
         {
