@@ -166,6 +166,23 @@ namespace ValleTia.ObjectToolControls
             return false;
         }
 
+        /// <summary>
+        /// Shows the first selected object's pose in the current reference; these are the initial
+        /// values ValidateToolControl compares with.
+        /// </summary>
+        protected override void UpdateAllValues()
+        {
+            IHasTransform iht = selectedObjects.Count > 0 ? selectedObjects[0] as IHasTransform : null;
+            if (iht == null)
+                return;
+
+            Matrix4 m4Ref = refCoordSys.Current.GetMatrixInReference(iht.Transform);
+            initPosition = m4Ref.Translation;
+            initOrientation = m4Ref.EulerZYX;
+            positionControl.Value = initPosition;
+            orientationControl.Value = initOrientation;
+        }
+
         private void ApplyPosition(Transform trf)
         {            
             // Every selected object receives the same global matrix, so a multi-selection ends up

@@ -43,6 +43,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 Part box = t.Find<Part>("Box");
                 t.Select(box);
                 SetPositionTool p = t.Show<SetPositionTool>();
+                Assert.True(TestHost.Get<PositionControl>(p, "positionControl").Value.AlmostEquals(V(1.0, 0.8, 0)));   // shows where it is
                 Input(p, "positionControl", V(0.5, 0.2, 0.1));
                 Input(p, "orientationControl", V(0, 0, Q));
                 TestHost.Click(p, "buttonApply");
@@ -223,9 +224,11 @@ namespace ValleTia.ObjectToolControls.Tests
                 RefCoordSys rcs = TestHost.Get<RefCoordSys>(p, "refCoordSys");
                 Assert.Contains(TestHost.Get<RefCoordSysItem>(p, "refFrameCoordSys"), rcs.Items);
                 UseRef(p, "refFrameCoordSys");
+                Matrix4 expected = target.Transform.GlobalMatrix;   // the orientation shown is kept
+                expected.Translation = V(1.3, 0, 0.2);               // wobj1 at (1.2, 0, 0.2)
                 Input(p, "positionControl", V(0.1, 0, 0));
                 TestHost.Click(p, "buttonApply");
-                AssertPose(new Matrix4(V(1.3, 0, 0.2), V(0, 0, 0)), target);   // wobj1 at (1.2, 0, 0.2)
+                AssertPose(expected, target);
 
                 t.Select(target, t.Find<Frame>("Frame1"));
                 Assert.DoesNotContain(TestHost.Get<RefCoordSysItem>(p, "refFrameCoordSys"), rcs.Items);
