@@ -65,7 +65,7 @@ namespace ABB.Robotics.RobotStudio.Stations
             return cnv;
         }
 
-        /// <summary>The station keeps no collision sets, so the set is only returned.</summary>
+        /// <summary>A collision set for the sample station to hold.</summary>
         public static CollisionSet AddSampleCollisionSet(string name = "CollisionSet1")
         {
             return new CollisionSet
