@@ -172,7 +172,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 Conveyor cnv = t.Find<Conveyor>("Conveyor_1");
                 Assert.Same(cnv, box.Parent);
                 Assert.Equal(1.5, cnv.ConveyorParameterization.BeltRange, 9);
-                AssertFrame(new Matrix4(new Vector3(1.1, 0.8, 0.2), new Vector3(0, 0, Math.PI / 2)), cnv.Transform.GlobalMatrix * cnv.BeltReference);
+                TestHost.AssertPose(new Matrix4(new Vector3(1.1, 0.8, 0.2), new Vector3(0, 0, Math.PI / 2)), cnv.Transform.GlobalMatrix * cnv.BeltReference);
                 Assert.Equal(2, t.Station.SimulationConfigurations.Count(c => c.SimulatedObjects.Contains(cnv)));
                 Assert.Same(cnv, Selection.SelectedObjects.SingleSelectedObject);
                 Assert.Equal("Conveyor Conveyor_1 created.", Logger.Messages.Last().Text);
@@ -194,7 +194,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 Assert.Equal(1.5, cnv.ConveyorParameterization.BeltRange, 9);
                 Assert.Equal(0.1, cnv.Layout.ConveyorConnections.Single().TravelOffset, 6);
                 Matrix4 expected = new Matrix4(new Vector3(0.05, -1.5 + 0.1 * Math.Sin(Math.PI / 3), 0.3), new Vector3(0, 0, Math.PI / 3));
-                AssertFrame(expected, t.Find<RsMechanicalUnit>("CNV1").BaseFrame);
+                TestHost.AssertPose(expected, t.Find<RsMechanicalUnit>("CNV1").BaseFrame);
             }
         }
 
@@ -212,7 +212,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 TestHost.Click(p, "buttonApply");
 
                 Assert.Equal(offset, cnv.Layout.ConveyorConnections.Single().TravelOffset, 6);
-                AssertFrame(new Matrix4(new Vector3(shift + offset, -1.5, 0.3), Vector3.ZeroVector), t.Find<RsMechanicalUnit>("CNV1").BaseFrame);
+                TestHost.AssertPose(new Matrix4(new Vector3(shift + offset, -1.5, 0.3), Vector3.ZeroVector), t.Find<RsMechanicalUnit>("CNV1").BaseFrame);
             }
         }
 
@@ -264,11 +264,6 @@ namespace ValleTia.ObjectToolControls.Tests
             Assert.Equal(min, s.OuterMinLimit, 6);
             Assert.Equal(max, s.OuterMaxLimit, 6);
             Assert.Equal(value, s.Value, 6);
-        }
-
-        private static void AssertFrame(Matrix4 expected, Matrix4 actual)
-        {
-            Assert.True(expected.AlmostEquals(actual), "expected " + expected + " but was " + actual);
         }
     }
 }

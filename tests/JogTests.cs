@@ -30,14 +30,6 @@ namespace ValleTia.ObjectToolControls.Tests
             return (C)panel.Controls.Find(name, true).Single();
         }
 
-        static void AssertPose(Matrix4 expected, Matrix4 actual)
-        {
-            double[] e = { expected.x.x, expected.x.y, expected.x.z, expected.y.x, expected.y.y, expected.y.z, expected.t.x, expected.t.y, expected.t.z };
-            double[] a = { actual.x.x, actual.x.y, actual.x.z, actual.y.x, actual.y.y, actual.y.z, actual.t.x, actual.t.y, actual.t.z };
-            for (int i = 0; i < e.Length; i++)
-                Assert.Equal(e[i], a[i], 1e-6);
-        }
-
         [Fact]
         public void MovingAJointSliderSetsThatJointInOneUndoStepAndShowsTheNewTcp()
         {
@@ -82,7 +74,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 };
 
                 click("button2_X");
-                AssertPose(expected, robot.Task.ActiveTool.Frame.GlobalMatrix);
+                TestHost.AssertPose(expected, robot.Task.ActiveTool.Frame.GlobalMatrix);
                 Assert.Equal(new[] { "Linear jog X" }, Project.UndoContext.Steps.Skip(steps));
                 Assert.Equal((expected.t.x * 1000).ToString("0.00"), TestHost.Get<TextBox>(p, "textBox_X").Text);
 
@@ -90,7 +82,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 Matrix4 turned = new Matrix4(Vector3.ZeroVector, new Vector3(0, 0, -step * Deg)) * expected;
                 turned.t = expected.t;
                 click("button1_RZ");
-                AssertPose(turned, robot.Task.ActiveTool.Frame.GlobalMatrix);
+                TestHost.AssertPose(turned, robot.Task.ActiveTool.Frame.GlobalMatrix);
             }
         }
 
@@ -141,7 +133,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 track.Value = 0.3;
                 Application.DoEvents();
                 Assert.Equal(0.3, t.Find<Mechanism>("Track").GetJointValues()[0]);
-                AssertPose(flange, robot.GetFlanges()[0].GlobalMatrix);
+                TestHost.AssertPose(flange, robot.GetFlanges()[0].GlobalMatrix);
                 Assert.NotEqual(joints, robot.GetJointValues());
 
                 // Unlocked, the robot rides along: its joints stay and the flange moves with the track.
@@ -151,7 +143,7 @@ namespace ValleTia.ObjectToolControls.Tests
                 Application.DoEvents();
                 Assert.Equal(joints, robot.GetJointValues());
                 flange.Translate(new Vector3(0.2, 0, 0));
-                AssertPose(flange, robot.GetFlanges()[0].GlobalMatrix);
+                TestHost.AssertPose(flange, robot.GetFlanges()[0].GlobalMatrix);
             }
         }
 

@@ -25,8 +25,7 @@ namespace ValleTia.ObjectToolControls.Tests
 
         private static void AssertPose(Matrix4 expected, ProjectObject o)
         {
-            Matrix4 actual = ((IHasTransform)o).Transform.GlobalMatrix;
-            Assert.True(expected.AlmostEquals(actual), o.Name + ": " + actual);
+            TestHost.AssertPose(expected, ((IHasTransform)o).Transform.GlobalMatrix);
         }
 
         private static Matrix4 Moved(Matrix4 m, Vector3 d)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using ABB.Robotics.Math;
 using ABB.Robotics.RobotStudio;
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
@@ -86,6 +87,11 @@ namespace ValleTia.ObjectToolControls.Tests
             Assert.True(b.Visible && b.Enabled, buttonName + " is not clickable");
             b.PerformClick();
             Application.DoEvents();
+        }
+
+        public static void AssertPose(Matrix4 expected, Matrix4 actual)
+        {
+            Assert.True(expected.AlmostEquals(actual), "expected " + expected + " but was " + actual);
         }
 
         public static IEnumerable<ProjectObject> Descendants(ProjectObject po)
