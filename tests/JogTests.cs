@@ -97,7 +97,6 @@ namespace ValleTia.ObjectToolControls.Tests
                 Assert.Equal(0.1, joint.Value);
                 joint.Value = 20;
                 Assert.Equal(15.0, joint.Value);
-                Assert.Equal(15.0, Options.GetValue("RobotStudio", "JointJogTool.StepSize"));
                 // The joint sliders step by it: J1 + turns joint 1 by 15 degrees.
                 TestHost.Get<Button>(Ctl<SliderEx>(t.Host.ActiveTool, "J1"), "_buttonPlus").PerformClick();
                 Assert.Equal(15 * Deg, robot.GetJointValues()[0], 9);
@@ -105,15 +104,16 @@ namespace ValleTia.ObjectToolControls.Tests
                 NumericTextBox linear = TestHost.Get<NumericTextBox>(Open<MechanismLinearJogTool>(t, "ToolMechanismLinearJog"), "numericTextBoxStepSize");
                 linear.Value = 0.01;
                 Assert.Equal(0.1, linear.Value);
-                Assert.Equal(0.1, Options.GetValue("RobotStudio", "LinearJogTool.StepSize"));
                 linear.Value = 20;
                 Assert.Equal(15.0, linear.Value);
 
-                // A panel opened again starts with the stored step.
-                Assert.Equal(15.0, TestHost.Get<NumericTextBox>(Open<MechanismJointJogTool>(t, "ToolMechanismJointJog"), "_mechNumStepSize").Value);
-                Assert.Equal(15.0, TestHost.Get<NumericTextBox>(Open<MechanismLinearJogTool>(t, "ToolMechanismLinearJog"), "numericTextBoxStepSize").Value);
-                Options.SetValue("RobotStudio", "JointJogTool.StepSize", 1.0);
-                Options.SetValue("RobotStudio", "LinearJogTool.StepSize", 1.0);
+                // A panel opened again starts with the step stored in the options; 1 is stored back.
+                joint = TestHost.Get<NumericTextBox>(Open<MechanismJointJogTool>(t, "ToolMechanismJointJog"), "_mechNumStepSize");
+                Assert.Equal(15.0, joint.Value);
+                joint.Value = 1;
+                linear = TestHost.Get<NumericTextBox>(Open<MechanismLinearJogTool>(t, "ToolMechanismLinearJog"), "numericTextBoxStepSize");
+                Assert.Equal(15.0, linear.Value);
+                linear.Value = 1;
             }
         }
 

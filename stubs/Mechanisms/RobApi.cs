@@ -12,7 +12,6 @@ namespace RobotStudio.Services.RobApi
 
     public enum RobMastershipResource
     {
-        Motion,
-        Rapid
+        Motion
     }
 }
