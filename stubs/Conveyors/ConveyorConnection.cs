@@ -52,11 +52,6 @@ namespace ABB.Robotics.RobotStudio.Stations
             _layout = layout;
         }
 
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
         /// <summary>Hangs the connection on the conveyor and gives it a work-object helper.</summary>
         public void Add(ConveyorConnection connection)
         {
@@ -64,16 +59,6 @@ namespace ABB.Robotics.RobotStudio.Stations
             connection.Parent = _layout.Conveyor;
             _layout.ConveyorConnectionWorkobjectHelpers[connection] = new ConveyorConnectionWorkobjectHelper();
             ProjectObject.RaiseProjectObjectChanged(_layout, ProjectObjectChangeType.ItemAdded);
-        }
-
-        public bool Remove(ConveyorConnection connection)
-        {
-            if (!_items.Remove(connection))
-                return false;
-            connection.Parent = null;
-            _layout.ConveyorConnectionWorkobjectHelpers.Remove(connection);
-            ProjectObject.RaiseProjectObjectChanged(_layout, ProjectObjectChangeType.ItemRemoved);
-            return true;
         }
 
         public IEnumerator<ConveyorConnection> GetEnumerator()

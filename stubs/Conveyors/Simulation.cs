@@ -9,8 +9,7 @@ namespace ABB.Robotics.RobotStudio
     public enum SimulationState
     {
         Stopped,
-        Running,
-        Paused
+        Running
     }
 
     /// <summary>Nothing runs: the state is set by the example or a test, and StateChanged reports each change.</summary>
@@ -54,15 +53,6 @@ namespace RobotStudio.API.Internal
     public class AsyncValueUpdater<T>
     {
         private readonly Func<T, Task> _setter;
-
-        public AsyncValueUpdater(Action<T> setter)
-        {
-            _setter = value =>
-            {
-                setter(value);
-                return Task.CompletedTask;
-            };
-        }
 
         public AsyncValueUpdater(Func<T, Task> setter)
         {

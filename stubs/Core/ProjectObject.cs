@@ -92,8 +92,6 @@ namespace ABB.Robotics.RobotStudio
 
         public int Count { get { return _items.Count; } }
 
-        public T this[int index] { get { return _items[index]; } }
-
         public void Add(T item)
         {
             _items.Add(item);

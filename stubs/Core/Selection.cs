@@ -17,8 +17,6 @@ namespace ABB.Robotics.RobotStudio
 
         public event EventHandler Changed;
 
-        public int Count { get { return _items.Count; } }
-
         /// <summary>The selected object when exactly one is selected, else null.</summary>
         public object SingleSelectedObject
         {
@@ -31,12 +29,6 @@ namespace ABB.Robotics.RobotStudio
                 return;
             _items.Add(item);
             Changed?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void Remove(object item)
-        {
-            if (_items.Remove(item))
-                Changed?.Invoke(this, EventArgs.Empty);
         }
 
         public void Clear()

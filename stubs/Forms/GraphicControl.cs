@@ -7,7 +7,6 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
 {
     public enum SelectionModes
     {
-        None,
         Parts,
         Targets
     }
@@ -57,12 +56,8 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
 
         public static bool SuspendUpdate { get; set; }
 
-        /// <summary>How often UpdateAll was called.</summary>
-        public static int UpdateAllCount { get; private set; }
-
         public static void UpdateAll()
         {
-            UpdateAllCount++;
         }
 
         public TemporaryGraphicCollection TemporaryGraphics { get; }
@@ -81,11 +76,6 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
 
         public bool MultiJogEnabled { get; private set; }
 
-        /// <summary>The mechanism given to the last Init/UpdateMultiRobotJog.</summary>
-        public Mechanism MultiJogMechanism { get; private set; }
-
-        public int MultiJogUpdateCount { get; private set; }
-
         internal static void NoteFocus(Control c)
         {
             _focused = c;
@@ -94,14 +84,10 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         public void InitMultiRobotJog(Mechanism m)
         {
             MultiJogEnabled = true;
-            MultiJogMechanism = m;
-            MultiJogUpdateCount = 0;
         }
 
         public void UpdateMultiRobotJog(Mechanism m)
         {
-            MultiJogMechanism = m;
-            MultiJogUpdateCount++;
         }
 
         public void EndMultiRobotJog()

@@ -42,7 +42,6 @@ namespace ABB.Robotics.RobotStudio.Stations
         public string Text { get; internal set; }
         public Part Part { get; internal set; }
         public bool Visible { get; set; }
-        public bool IsDeleted => _owner == null;
 
         public void Delete()
         {
@@ -55,9 +54,6 @@ namespace ABB.Robotics.RobotStudio.Stations
     public class TemporaryGraphicCollection
     {
         private readonly List<TemporaryGraphic> _items = new List<TemporaryGraphic>();
-
-        /// <summary>The graphics drawn and not yet deleted, in drawing order.</summary>
-        public IReadOnlyList<TemporaryGraphic> Graphics => _items.AsReadOnly();
 
         internal void Remove(TemporaryGraphic g)
         {

@@ -10,8 +10,6 @@ namespace RobotStudio.API.Internal.Forms
         /// <summary>The panel shown now, or null.</summary>
         public ToolControlBase ActiveTool { get; private set; }
 
-        public event EventHandler ActiveToolChanged;
-
         /// <summary>Closes the current panel, then shows this one filling the host: Activate, then the host selection.</summary>
         public void ShowTool(ToolControlBase tool)
         {
@@ -24,7 +22,6 @@ namespace RobotStudio.API.Internal.Forms
             tool.Disposed += Tool_Disposed;
             Controls.Add(tool);
             tool.EnterHost();
-            ActiveToolChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void Tool_Disposed(object sender, EventArgs e)
@@ -32,7 +29,6 @@ namespace RobotStudio.API.Internal.Forms
             if (sender != ActiveTool)
                 return;
             ActiveTool = null;
-            ActiveToolChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void Dispose(bool disposing)

@@ -33,11 +33,6 @@ namespace RobotStudio.API.Internal
         /// <summary>Every commit, in order: the mechanism and the joint values it had.</summary>
         public static List<KeyValuePair<Mechanism, double[]>> Commits { get; } = new List<KeyValuePair<Mechanism, double[]>>();
 
-        public static int CommitCount
-        {
-            get { return Commits.Count; }
-        }
-
         public static System.Threading.Tasks.Task CommitJointValues(Mechanism mechanism)
         {
             Commits.Add(new KeyValuePair<Mechanism, double[]>(mechanism, mechanism.GetJointValues()));

@@ -171,25 +171,16 @@ namespace ABB.Robotics.RobotStudio.Stations
         }
     }
 
-    /// <summary>Records the resources held; requests are granted at once.</summary>
+    /// <summary>Requests are granted at once; nothing is held.</summary>
     public class MastershipDomain
     {
-        private readonly HashSet<RobMastershipResource> _held = new HashSet<RobMastershipResource>();
-
-        public bool IsHeld(RobMastershipResource resource)
-        {
-            return _held.Contains(resource);
-        }
-
         public System.Threading.Tasks.Task Request(RobMastershipResource resource)
         {
-            _held.Add(resource);
             return System.Threading.Tasks.Task.CompletedTask;
         }
 
         public System.Threading.Tasks.Task TryRelease(RobMastershipResource resource)
         {
-            _held.Remove(resource);
             return System.Threading.Tasks.Task.CompletedTask;
         }
     }

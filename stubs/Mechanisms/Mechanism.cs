@@ -33,8 +33,6 @@ namespace ABB.Robotics.RobotStudio.Stations
 
     public class ToolDataInfo
     {
-        public string Name { get; set; }
-
         /// <summary>The tool frame relative to the mechanism's base.</summary>
         public Matrix4 ToolFrame { get; set; }
     }
@@ -126,16 +124,6 @@ namespace ABB.Robotics.RobotStudio.Stations
             UpdateLinks();
         }
 
-        /// <summary>Sets the current limits (inside the static ones), as a controller narrows them.</summary>
-        public void SetJointLimits(double[] min, double[] max)
-        {
-            for (int i = 0; i < _joints.Count; i++)
-            {
-                _joints[i].Min = System.Math.Max(min[i], _joints[i].StaticMin);
-                _joints[i].Max = System.Math.Min(max[i], _joints[i].StaticMax);
-            }
-        }
-
         public JointType[] GetJointTypes()
         {
             return _joints.Select(j => j.Type).ToArray();
@@ -188,7 +176,6 @@ namespace ABB.Robotics.RobotStudio.Stations
         {
             return GetFlanges().Select(f => new ToolDataInfo
             {
-                Name = Name + "_tool0",
                 ToolFrame = f.Link.Transform.Matrix * f.Offset
             }).ToArray();
         }

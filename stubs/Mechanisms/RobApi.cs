@@ -6,8 +6,7 @@ namespace RobotStudio.Services.RobApi
     public enum RobControllerExecutionState
     {
         Stopped,
-        Enabled = Stopped,
-        Running
+        Enabled = Stopped
     }
 
     public enum RobMastershipResource

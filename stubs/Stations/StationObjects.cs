@@ -109,11 +109,6 @@ namespace ABB.Robotics.RobotStudio.Stations
 
     public class GraphicComponentGroup : GraphicComponent
     {
-        public GraphicComponentGroup()
-        {
-            GraphicComponents = new ProjectObjectCollection<GraphicComponent>(this);
-        }
-
         public ProjectObjectCollection<GraphicComponent> GraphicComponents { get; }
 
         public override IEnumerable<ProjectObject> Children
