@@ -530,8 +530,11 @@ namespace ValleTia.ObjectToolControls
 
 		#region Methods
 
-		[DllImport("User32.dll", CharSet=CharSet.Auto)]
-		internal static extern IntPtr GetFocus();
+		// The focused control as WinForms knows it, in place of User32's GetFocus, which Mono lacks.
+		internal IntPtr GetFocus()
+		{
+			return ActiveControl != null ? ActiveControl.Handle : IntPtr.Zero;
+		}
 
 		private Mechanism GetMech(ProjectObject o)
 		{

@@ -83,6 +83,11 @@ namespace ValleTia.ObjectToolControls.Tests
                 turned.t = expected.t;
                 click("button1_RZ");
                 TestHost.AssertPose(turned, robot.Task.ActiveTool.Frame.GlobalMatrix);
+
+                // Down moves the focus to the next row of the column.
+                TestHost.Get<Button>(p, "button1_X").Focus();
+                Assert.Equal(true, TestHost.Call(p, "ProcessDialogKey", Keys.Down));
+                Assert.True(TestHost.Get<Button>(p, "button1_Y").Focused);
             }
         }
 
