@@ -289,9 +289,6 @@ namespace ValleTia.ObjectToolControls
                 // -1 is passed as the size when there is no parameterization.
                 cnvBuilder.SizeProperty = -1;
             }
-            // Read before compiling: a rebuild reports the conveyor changed, which sets the box
-            // back from the conveyor.
-            bool repeating = checkBoxRepeat.Checked;
             Conveyor cnv = cnvBuilder.Compile();
 
             // create a new conveyor if the builder did not modify existing conveyor
@@ -305,7 +302,7 @@ namespace ValleTia.ObjectToolControls
             }
 
             // The repeat flag is applied after compile, directly on the object source.
-            cnv.Layout.ObjectSource.Repeating = repeating;
+            cnv.Layout.ObjectSource.Repeating = checkBoxRepeat.Checked;
 
             return cnv;
         }

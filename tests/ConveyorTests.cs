@@ -193,6 +193,11 @@ namespace ValleTia.ObjectToolControls.Tests
 
                 Assert.Equal(1.5, cnv.ConveyorParameterization.BeltRange, 9);
                 Assert.Equal(0.1, cnv.Layout.ConveyorConnections.Single().TravelOffset, 6);
+                // The panel follows the rebuilt conveyor: nothing left to apply, and CNV1's new offset is the minimum length.
+                Assert.False(p.Controls.Find("buttonApply", true).Single().Enabled);
+                NumericTextBox size = TestHost.Get<NumericTextBox>(p, "numericSize");
+                size.Value = 0.05;
+                Assert.Equal(0.1, size.Value, 6);
                 Matrix4 expected = new Matrix4(new Vector3(0.05, -1.5 + 0.1 * Math.Sin(Math.PI / 3), 0.3), new Vector3(0, 0, Math.PI / 3));
                 TestHost.AssertPose(expected, t.Find<RsMechanicalUnit>("CNV1").BaseFrame);
             }

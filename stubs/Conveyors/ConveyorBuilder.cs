@@ -1,5 +1,6 @@
 // Stand-in for the host program's conveyor builder: makes a conveyor from geometry, a belt frame and a size.
 using System.Collections.Generic;
+using System.Threading;
 using ABB.Robotics.Math;
 
 namespace ABB.Robotics.RobotStudio.Stations
@@ -58,7 +59,8 @@ namespace ABB.Robotics.RobotStudio.Stations
 
             if (rebuild)
             {
-                ProjectObject.RaiseProjectObjectChanged(cnv, ProjectObjectChangeType.GeometryChanged);
+                // Posted: the caller sets the repeat flag and the connection offsets after Compile returns.
+                SynchronizationContext.Current?.Post(_ => ProjectObject.RaiseProjectObjectChanged(cnv, ProjectObjectChangeType.GeometryChanged), null);
                 foreach (ConveyorConnection conn in cnv.Layout.ConveyorConnections)
                     ProjectObject.RaiseProjectObjectChanged(conn, ProjectObjectChangeType.TransformChanged);
                 foreach (ConveyorObject obj in cnv.Layout.ConveyorObjects)
