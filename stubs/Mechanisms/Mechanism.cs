@@ -72,7 +72,7 @@ namespace ABB.Robotics.RobotStudio.Stations
             public JointType Type;
             public Matrix4 Offset;
             public Vector3 Axis;
-            public double StaticMin, StaticMax, Min, Max, Value;
+            public double Min, Max, Value;
         }
 
         private readonly List<Joint> _joints = new List<Joint>();
@@ -118,7 +118,7 @@ namespace ABB.Robotics.RobotStudio.Stations
             _joints.Add(new Joint
             {
                 Type = type, Offset = offsetFromPreviousLink, Axis = axis,
-                StaticMin = min, StaticMax = max, Min = min, Max = max, Value = value
+                Min = min, Max = max, Value = value
             });
             AddLink();
             UpdateLinks();
@@ -140,10 +140,10 @@ namespace ABB.Robotics.RobotStudio.Stations
             return _joints.Count == 0 ? null : _joints.Select(j => true).ToArray();
         }
 
+        /// <summary>Nothing narrows the limits here, so the static limits are the current ones.</summary>
         public void GetStaticJointLimits(out double[] min, out double[] max)
         {
-            min = _joints.Select(j => j.StaticMin).ToArray();
-            max = _joints.Select(j => j.StaticMax).ToArray();
+            GetJointLimits(out min, out max);
         }
 
         public void GetJointLimits(out double[] min, out double[] max)
