@@ -125,9 +125,9 @@ namespace ValleTia.ObjectToolControls
 		{
 			Matrix4 rcsMatrix = refCoordSys.Current.Transform.GlobalMatrix;
 			Matrix4 rcsInverse = rcsMatrix.Inverse();
-			Matrix4 from = Matrix4.FromTwoPointXY( rcsMatrix.MultiplyPoint( positionControl1.Value ),
+			Matrix4 from = Matrix4.FromThreePoint( rcsMatrix.MultiplyPoint( positionControl1.Value ),
 				rcsMatrix.MultiplyPoint( positionControl3.Value ), rcsMatrix.MultiplyPoint( positionControl5.Value ) );
-			Matrix4 to = Matrix4.FromTwoPointXY( rcsMatrix.MultiplyPoint( positionControl2.Value ),
+			Matrix4 to = Matrix4.FromThreePoint( rcsMatrix.MultiplyPoint( positionControl2.Value ),
 				rcsMatrix.MultiplyPoint( positionControl4.Value ), rcsMatrix.MultiplyPoint( positionControl6.Value ) );
 			Matrix4 move = to * from.Inverse();
 

@@ -180,8 +180,8 @@ namespace ValleTia.ObjectToolControls
                     _tmpGfx.Add(station.TemporaryGraphics.DrawCircle(fromMat, 0.1, 2, Color.Red));
                     _tmpGfx.Add(station.TemporaryGraphics.DrawCircle(newMat, 0.1, 2, Color.Red));
 
-                    // The arrow points from the computed new position back to the current one.
-                    _tmpGfx.Add(station.TemporaryGraphics.DrawArrow(newMat.Translation, fromMat.Translation, 0.01, 2, Color.Yellow));
+                    // The arrow points from the current position to the computed new one.
+                    _tmpGfx.Add(station.TemporaryGraphics.DrawArrow(fromMat.Translation, newMat.Translation, 0.01, 2, Color.Yellow));
                 }
             }
         }

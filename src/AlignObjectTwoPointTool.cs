@@ -74,7 +74,6 @@ namespace ValleTia.ObjectToolControls
 			{
 				refPos1 = refMat.MultiplyPoint(positionControl3.Value);
 				refPos2 = refMat.MultiplyPoint(positionControl4.Value);
-				// Identical reference points give a zero length here and a division by zero.
 				factor = (movePos1 - movePos2).Length() / (refPos1 - refPos2).Length();
 			}
 			else			
@@ -210,6 +209,9 @@ namespace ValleTia.ObjectToolControls
 			if (refPos1.AlmostEquals(movePos1))
 				return false;
 			if (refPos2.AlmostEquals(movePos2))
+				return false;
+			// The third and fourth points give the divisor in Execute, so they must differ too.
+			if (movePos1.AlmostEquals(movePos2))
 				return false;
 			return true;
 		}

@@ -199,9 +199,10 @@ namespace ValleTia.ObjectToolControls
             if( this.Selection.Length != 1 )
                 return;
 
-            // The selection is assumed to be a collision set; anything else leaves cs null and the
-            // next line throws.
+            // Anything but a collision set is left alone.
             CollisionSet cs = this.Selection[0] as CollisionSet;
+            if (cs == null)
+                return;
             cs.Active = checkActive.Checked;
             cs.NearMissDistance = numNearMiss.Value;
             // Colours are stored half transparent whatever opacity the button shows.
@@ -233,11 +234,14 @@ namespace ValleTia.ObjectToolControls
 
         private void CollisionSetTool_SelectionChanged( object sender, EventArgs e )
         {
-            // With several or no objects selected the fields keep their previous values.
+            // With several or no objects, or anything but a collision set, selected the fields
+            // keep their previous values.
             if( this.Selection.Length != 1 ) 
                 return;
 
             CollisionSet cs = this.Selection[0] as CollisionSet;
+            if (cs == null)
+                return;
             checkActive.Checked = cs.Active;
             numNearMiss.Value = cs.NearMissDistance;
             // Buttons show the stored colour fully opaque; Apply adds transparency back.

@@ -46,6 +46,8 @@ namespace ValleTia.ObjectToolControls
         }
 
         private AsyncValueUpdater<double> _jogConveyor;
+        /// <summary>The helper whose WorkObjectMoved this tool follows while a simulation runs.</summary>
+        private ConveyorConnectionWorkobjectHelper _wobjHelper;
 
         public ConveyorJogTool()
         {
@@ -103,6 +105,8 @@ namespace ValleTia.ObjectToolControls
                 sliderJog.Enabled = true;
                 wobjSelector.Enabled = true;
                 connectionSelector.Enabled = true;
+                if (_wobjHelper != null)
+                    _wobjHelper.WorkObjectMoved -= WobjHelper_WorkObjectMoved;
                 // After simulation the work objects may have moved, so the list and the limits are
                 // rebuilt.
                 UpdateWobjSelector();
@@ -121,7 +125,8 @@ namespace ValleTia.ObjectToolControls
                 _cnv.Layout.ConveyorConnectionWorkobjectHelpers.TryGetValue(connection, out var wobjHelper))
             {
                 // The handler is attached only when a helper exists for the last connection
-                // remembered for this conveyor.
+                // remembered for this conveyor, and detached when the simulation stops.
+                _wobjHelper = wobjHelper;
                 wobjHelper.WorkObjectMoved += WobjHelper_WorkObjectMoved;
             }
         }
@@ -221,7 +226,7 @@ namespace ValleTia.ObjectToolControls
                         - Connection.TravelOffset
                         - (Connection.SynchronizationSwitchOffset ?? 0);
                 else
-                    currentPosition = Connection.TravelOffset + Connection.ConnectedObjectPosition;
+                    currentPosition = Connection.ConnectedObjectPosition - Connection.TravelOffset;
 
                 // The limits widen to include the current position, so the slider can always show
                 // where the object is even outside the belt range.
@@ -336,6 +341,8 @@ namespace ValleTia.ObjectToolControls
             {
                 components.Dispose();
             }
+            if (_wobjHelper != null)
+                _wobjHelper.WorkObjectMoved -= WobjHelper_WorkObjectMoved;
             base.Dispose(disposing);
         }
 

@@ -108,7 +108,7 @@ namespace ValleTia.ObjectToolControls
         {
             if (_conveyor != null)
             {
-                if (numericSize.Value != _conveyor.ConveyorParameterization.BeltRange)
+                if (numericSize.Value != (_conveyor.ConveyorParameterization?.BeltRange ?? 0))
                 {
                     return true;
                 }

@@ -59,7 +59,7 @@ namespace ValleTia.ObjectToolControls
                     // radioButton1 (the default) means frame origin, a point on the X axis and a
                     // point in the XY plane. radioButton2 means two points on the X axis and a
                     // point on the Y axis.
-                    bool CalculateAsThreePointsFrame = radioButton2.Checked;
+                    bool CalculateAsThreePointsFrame = radioButton1.Checked;
 
                     Matrix4 newFrameMatrix = Matrix4.Identity;
                     if (CalculateAsThreePointsFrame)
@@ -122,8 +122,8 @@ namespace ValleTia.ObjectToolControls
         /// <returns> if inputs are OK.</returns>
         private bool userInputIsOK()
         {
-            // Fails when any two of the three points almost coincide. The user sees a message and
-            // nothing is created.
+            // Fails when any two of the three points almost coincide or all three lie on one line.
+            // The user sees a message and nothing is created.
             if (!ValidateToolControl())
             {
                 System.Windows.Forms.MessageBox.Show(ObjectToolResource.CREATE_FRAME_THREE_POINTS_INVALID_POINTS);
@@ -219,6 +219,14 @@ namespace ValleTia.ObjectToolControls
                 return false;
             }
             if (point2.AlmostEquals(point3)) {
+                return false;
+            }
+            // Points on one straight line span no plane.
+            Vector3 v1 = point2 - point1;
+            Vector3 v2 = point3 - point1;
+            v1.Normalize();
+            v2.Normalize();
+            if (Math.Abs(v1.Dot(v2)) > 0.999999) {
                 return false;
             }
 

@@ -130,7 +130,7 @@ namespace ValleTia.ObjectToolControls
                 // when x was the chosen axis.
                 ABB.Robotics.Math.Vector3 rotY = new Vector3(matNew.x.x, matNew.x.y, matNew.x.z);
                 // The selected axis points opposite to the normal, so turn it 180 degrees about another axis
-                if (Math.Abs(normal.Dot(rotY)).AlmostEquals(1.0))
+                if (Math.Abs(v1a.Dot(rotY)).AlmostEquals(1.0))
                 {
                     // x axis is aligned with normal, rotate about the y axis instead.
                     rotY = new Vector3(matNew.y.x, matNew.y.y, matNew.y.z);

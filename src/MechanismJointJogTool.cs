@@ -135,8 +135,9 @@ namespace ValleTia.ObjectToolControls
         }
 
         /// <summary>
-        /// Unsubscribes in the same set the constructor subscribed, and removes the arm-plane
-        /// graphics, because temporary graphics stay in the station until they are deleted.
+        /// Unsubscribes in the same set the constructor subscribed, detaches from the shown
+        /// mechanisms, and removes the arm-plane graphics, because temporary graphics stay in the
+        /// station until they are deleted.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -148,6 +149,8 @@ namespace ValleTia.ObjectToolControls
                 ProjectObject.ProjectObjectChanged -= Station_ProjectObjectChanged;
 
                 RobotStudio.Services.Controller.VcManager.ExecutionStateChanged -= VcManager_ExecutionStateChanged;
+
+                ClearSelectedMechanism();
 
                 if (_armPlane != null)
                 {
@@ -200,14 +203,15 @@ namespace ValleTia.ObjectToolControls
         #endregion
 
         /// <summary>
-        /// Empties the panel before a rebuild. The joint and external lists must be cleared
-        /// together with the controls, because their entries refer to the removed sliders.
+        /// Empties the panel before a rebuild, disposing the removed controls. The joint and
+        /// external lists must be cleared together with the controls, because their entries
+        /// refer to the removed sliders.
         /// </summary>
         private void ClearForm()
         {
             while (this.Controls.Count > 0)
             {
-                this.Controls.Clear();
+                this.Controls[0].Dispose();
             }
 
             _extMechanisms.Clear();
@@ -777,6 +781,7 @@ namespace ValleTia.ObjectToolControls
 
             UpdateControls();
 
+            _stepSize = _mechNumStepSize.Value;
             Options.SetValue("RobotStudio", "JointJogTool.StepSize", _mechNumStepSize.Value);
         }
 
@@ -786,7 +791,9 @@ namespace ValleTia.ObjectToolControls
         /// </summary>
         private void LengthAngle_ActiveMeasuringUnitChanged(object sender, EventArgs e)
         {
-            UpdateControls();
+            // The step controls exist once a mechanism has been shown.
+            if (_labelStepUnits != null)
+                UpdateControls();
             if (_mechanism != null)
             {
                 UpdateSliderOuterLimits();
@@ -813,6 +820,9 @@ namespace ValleTia.ObjectToolControls
             _jointType = extTypes[_extJointNumber - 1];
             _bExtPrismatic = (_jointType == JointType.Prismatic);
             _sliderExtAxis.Quantity = _bExtPrismatic ? Quantity.Length : Quantity.Angle;
+            // The external entry is last in _joints; its type sets the slider's step deltas.
+            _joints[_joints.Count - 1] = new JointData(_sliderExtAxis, null, _jointType, 0);
+            UpdateControls();
 
             // Recomputed on each selection, because only some external mechanisms carry the robot.
             _bExtAxisMovesRobot = this.IsMovedBaseFrame();
@@ -1330,7 +1340,7 @@ namespace ValleTia.ObjectToolControls
             UpdateSliderValues();
 
             // mechanism has been deleted
-            if (_mechanism.ContainingProject == null)
+            if (_mechanism != null && _mechanism.ContainingProject == null)
                 this.CloseTool();
         }
     }

@@ -117,6 +117,8 @@ namespace ValleTia.ObjectToolControls
 		{
 			ProjectObject.ProjectObjectChanged -= new ProjectObjectChangedEventHandler(Project_ProjectObjectChanged);
 			VcManager.ExecutionStateChanged -= new Action<RsIrc5Controller, RobControllerExecutionState>(VcManager_ExecutionStateChanged);
+			Quantity.Length.ActiveMeasuringUnitChanged -= new EventHandler(LengthAngle_ActiveMeasuringUnitChanged);
+			Quantity.Angle.ActiveMeasuringUnitChanged -= new EventHandler(LengthAngle_ActiveMeasuringUnitChanged);
 
 			if( disposing )
 			{
@@ -892,11 +894,12 @@ namespace ValleTia.ObjectToolControls
 
 				m_picker.InitMultiRobotJog(m_mechanism);
 
-				await DoDeltaMove();
-
-				// Start delta move in recording by registering timer.
+				// Start delta move in recording by registering timer. It runs before the first
+				// move, so a release during that move ends the jog.
 				timerDeltaJog.Interval = 200;
 				timerDeltaJog.Start();
+
+				await DoDeltaMove();
 			}
 			catch (Exception e)
 			{
@@ -961,7 +964,8 @@ namespace ValleTia.ObjectToolControls
 
 		private void b1_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Space)
+			// A held key repeats KeyDown; only the first one starts the jog.
+			if (e.KeyCode == Keys.Space && !timerDeltaJog.Enabled)
 			{
 				m_deltaMove = -Math.Abs(m_deltaMove);
 				m_deltaMoveR = -Math.Abs(m_deltaMoveR);
@@ -993,7 +997,7 @@ namespace ValleTia.ObjectToolControls
 
 		private void b2_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Space)
+			if (e.KeyCode == Keys.Space && !timerDeltaJog.Enabled)
 			{
 				m_deltaMove = Math.Abs(m_deltaMove);
 				m_deltaMoveR = Math.Abs(m_deltaMoveR);

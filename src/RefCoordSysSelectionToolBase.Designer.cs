@@ -305,12 +305,12 @@ namespace ValleTia.ObjectToolControls
         }
 
         currentStation = new_station;
-      }
 
-      if (currentStation != null)
-      {
-        currentStation.UCSChanged +=
-         new System.EventHandler(currentStation_UCSChanged);
+        if (currentStation != null)
+        {
+          currentStation.UCSChanged +=
+           new System.EventHandler(currentStation_UCSChanged);
+        }
       }
     }
     #endregion

@@ -39,6 +39,11 @@ namespace ValleTia.ObjectToolControls.Tests
                 Assert.True(cs.ShowMarkup);
                 Assert.Equal(Color.FromArgb(128, 0, 0, 255).ToArgb(), cs.CollisionColor.ToArgb());
                 Assert.Equal("Checked", cs.LastAction);
+
+                t.Select(t.Find<Part>("Box"));   // not a collision set: the fields and the set stay
+                Assert.Equal(0.025, near.Value, 9);
+                TestHost.Click(p, "buttonApply");
+                Assert.Equal(1, cs.CheckCount);
             }
         }
 
@@ -102,6 +107,12 @@ namespace ValleTia.ObjectToolControls.Tests
                 TestHost.Get<ComboBox>(p, "connectionSelector").SelectedItem = cnv2;
                 AssertSlider(TestHost.Get<SliderEx>(p, "sliderJog"), -1.2, 0.8, -0.7);
                 Assert.Equal(0, cnv.TravelDistance, 9);
+
+                // A work object that follows no belt object sits at the connection's object position.
+                t.Find<RsWorkObject>("wobjCNV1").FollowObject = cnv1;
+                cnv1.ConnectedObjectPosition = 0.5;
+                TestHost.Get<ComboBox>(p, "connectionSelector").SelectedItem = cnv1;
+                AssertSlider(TestHost.Get<SliderEx>(p, "sliderJog"), -0.2, 1.8, 0.3);
             }
         }
 
@@ -146,6 +157,13 @@ namespace ValleTia.ObjectToolControls.Tests
 
                     Simulator.State = SimulationState.Stopped;
                     Assert.True(s.Enabled);
+
+                    // A second run follows the belt once; closing the panel lets go of it.
+                    var helper = cnv.Layout.ConveyorConnectionWorkobjectHelpers.Values.Single();
+                    Simulator.State = SimulationState.Running;
+                    Assert.Single(TestHost.Get<Delegate>(helper, "WorkObjectMoved").GetInvocationList());
+                    p.CloseTool();
+                    Assert.Null(TestHost.Get<Delegate>(helper, "WorkObjectMoved"));
                 }
                 finally
                 {
@@ -233,6 +251,20 @@ namespace ValleTia.ObjectToolControls.Tests
                 TestHost.Get<CheckBox>(p, "checkBoxRepeat").Checked = false;
                 TestHost.Click(p, "buttonApply");
                 Assert.False(cnv.Layout.ObjectSource.Repeating);
+            }
+        }
+
+        [Fact]
+        public void ModifyConveyorGivesAConveyorWithoutMotionItsLength()
+        {
+            using (TestHost t = new TestHost())
+            {
+                Conveyor cnv = t.Find<Conveyor>("Conveyor");
+                typeof(Conveyor).GetProperty("ConveyorParameterization").SetValue(cnv, null);
+                ModifyConveyorTool p = ShowModify(t, cnv);
+                TestHost.Get<NumericTextBox>(p, "numericSize").Value = 1.2;
+                TestHost.Click(p, "buttonApply");
+                Assert.Equal(1.2, cnv.ConveyorParameterization.BeltRange, 9);
             }
         }
 

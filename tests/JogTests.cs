@@ -51,6 +51,11 @@ namespace ValleTia.ObjectToolControls.Tests
                 double tx = 0.15 + x(40 * Deg, 0, 0.7) + x(60 * Deg, 0.7, 0.1) + x(90 * Deg, 0.3, 0);
                 double tz = 0.5 + z(40 * Deg, 0, 0.7) + z(60 * Deg, 0.7, 0.1) + z(90 * Deg, 0.3, 0);
                 Assert.Equal($"{tx * 1000:0.00} 0.00 {tz * 1000:0.00}", TestHost.Get<Label>(p, "_labelTcpVal").Text);
+
+                SliderEx j2 = Ctl<SliderEx>(p, "J2");
+                p.CloseTool();   // a closed panel no longer follows the robot
+                robot.SetJointValues(new double[6], false);
+                Assert.Equal(40 * Deg, j2.Value, 9);
             }
         }
 
@@ -88,6 +93,38 @@ namespace ValleTia.ObjectToolControls.Tests
                 TestHost.Get<Button>(p, "button1_X").Focus();
                 Assert.Equal(true, TestHost.Call(p, "ProcessDialogKey", Keys.Down));
                 Assert.True(TestHost.Get<Button>(p, "button1_Y").Focused);
+
+                // A held Space repeats KeyDown: still one jog in one undo step.
+                steps = Project.UndoContext.Steps.Count;
+                Button plus = TestHost.Get<Button>(p, "button2_X");
+                TestHost.Call(plus, "OnKeyDown", new KeyEventArgs(Keys.Space));
+                TestHost.Call(plus, "OnKeyDown", new KeyEventArgs(Keys.Space));
+                TestHost.Call(plus, "OnKeyUp", new KeyEventArgs(Keys.Space));
+                Assert.Equal(0, Project.UndoContext.OpenSteps);
+                Assert.Single(Project.UndoContext.Steps.Skip(steps));
+            }
+        }
+
+        [Fact]
+        public void UnitChangesAndUndoReachNeitherAClosedPanelNorOneWithoutMechanism()
+        {
+            using (TestHost t = new TestHost())
+            {
+                Label unit = TestHost.Get<Label>(Open<MechanismLinearJogTool>(t, "ToolMechanismLinearJog"), "labelStepSizeUnit");
+                t.Host.ActiveTool.CloseTool();
+                t.Select();
+                MechanismJointJogTool joint = t.Show<MechanismJointJogTool>();
+                TestHost.Call(joint, "OnUndoRedo");
+                MeasuringUnit mm = Quantity.Length.ActiveMeasuringUnit;
+                try
+                {
+                    Quantity.Length.ActiveMeasuringUnit = new MeasuringUnit("m", 1);
+                    Assert.Equal("mm/deg", unit.Text);
+                }
+                finally
+                {
+                    Quantity.Length.ActiveMeasuringUnit = mm;
+                }
             }
         }
 
@@ -131,6 +168,8 @@ namespace ValleTia.ObjectToolControls.Tests
                 MechanismJointJogTool p = Open<MechanismJointJogTool>(t, "ToolMechanismJointJog");
                 Assert.Equal(new object[] { "Track:J1" }, Ctl<ComboBox>(p, "comboExtJoints").Items.Cast<object>());
                 SliderEx track = Ctl<SliderEx>(p, "Track:J1");
+                // The prismatic track steps by the step size in mm.
+                Assert.Equal(TestHost.Get<NumericTextBox>(p, "_mechNumStepSize").Value / 1000, track.SmallDelta, 9);
                 Matrix4 flange = robot.GetFlanges()[0].GlobalMatrix;
                 double[] joints = robot.GetJointValues();
 

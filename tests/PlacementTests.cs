@@ -79,6 +79,9 @@ namespace ValleTia.ObjectToolControls.Tests
                 TestHost.Get<NumericTextBox>(p, "numericTextBoxRot").Value = Q;
                 TestHost.Click(p, "buttonApply");
                 AssertPose(new Matrix4(V(0.4, 1, 0.2), V(Q, 0, Q)), frame);
+
+                t.Select();   // the open panel with nothing selected lets the frame move
+                frame.Transform.GlobalMatrix = Matrix4.Identity;
             }
         }
 
@@ -95,6 +98,8 @@ namespace ValleTia.ObjectToolControls.Tests
                 Input(p, "positionControl1", V(0.5, 0.2, 0));   // destination points 0.4 apart
                 Input(p, "positionControl2", V(0.5, 0.6, 0));
                 Input(p, "positionControl3", V(0.2, 0.1, 0));   // object points 0.2 apart: factor 2
+                Input(p, "positionControl4", V(0.2, 0.1, 0));   // the same point twice: nothing to scale by
+                Assert.False(p.Controls.Find("buttonApply", true).Single().Enabled);
                 Input(p, "positionControl4", V(0.2, 0.3, 0));
                 TestHost.Click(p, "buttonApply");
                 AssertPose(Moved(robot0, V(0.6, 0.2, 0)), robot);

@@ -36,7 +36,7 @@ namespace ABB.Robotics.Math
         public static Matrix4 Identity => FromRows(1, 0, 0, 0, 1, 0, 0, 0, 1, Vector3.ZeroVector);
 
         // Origin at p1, X towards p2, Y in the plane of the three points on p3's side.
-        public static Matrix4 FromTwoPointXY(Vector3 p1, Vector3 p2, Vector3 p3)
+        public static Matrix4 FromThreePoint(Vector3 p1, Vector3 p2, Vector3 p3)
         {
             Vector3 ax = p2 - p1;
             ax.Normalize();
@@ -46,7 +46,7 @@ namespace ABB.Robotics.Math
         }
 
         // X along p1->p2, origin at the foot of the perpendicular from p3 to that line, Y towards p3.
-        public static Matrix4 FromThreePoint(Vector3 p1, Vector3 p2, Vector3 p3)
+        public static Matrix4 FromTwoPointXY(Vector3 p1, Vector3 p2, Vector3 p3)
         {
             Vector3 ax = p2 - p1;
             ax.Normalize();
