@@ -22,9 +22,7 @@ namespace ValleTia.ObjectToolControls
 
 		private static void cmdConveyorJog_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
 		{
-			object obj = Selection.SelectedObjects.SingleSelectedObject;
-			
-			if (obj is Conveyor)
+			if (Selection.SelectedObjects.SingleSelectedObject is Conveyor)
 				e.Enabled = true;
 			else
 				e.Enabled = false;
@@ -65,8 +63,7 @@ namespace ValleTia.ObjectToolControls
 		}
 		private static void ExecuteCmdHandler(object sender, ExecuteCommandEventArgs e)
 		{
-			CommandBarControl ctl = sender as CommandBarControl;
-			string idRegister = (ctl as CommandBarButton).Id;
+			string idRegister = (sender as CommandBarButton).Id;
 			// The map is keyed by the button itself, so the sender here must be the same button
 			// instance that was registered; an unregistered sender yields a null control type.
 			ToolControlManager.ShowTool(m_hashCommandToControlType[sender] as Type, idRegister);
@@ -94,12 +91,7 @@ namespace ValleTia.ObjectToolControls
 				return po as Mechanism;
 
 			if (po is RsTask)
-			{
-				RsTask task = (RsTask)po;
-				if (task == null)
-					return null;
-				return task.Mechanism;
-			}
+				return ((RsTask)po).Mechanism;
 
 			return FindDescendantMechanism(po.Parent);
 		}
