@@ -17,12 +17,12 @@ namespace ValleTia.ObjectToolControls
         /// </summary>
         public int jointIndex;
 
-        public JointData(ValleTia.GUISupport.SliderEx s, Label l, ABB.Robotics.RobotStudio.Stations.JointType t, int j)
+        public JointData(ValleTia.GUISupport.SliderEx slider, Label label, ABB.Robotics.RobotStudio.Stations.JointType type, int jointIndex)
         {
-            this.slider = s;
-            this.label = l;
-            this.type = t;
-            this.jointIndex = j;
+            this.slider = slider;
+            this.label = label;
+            this.type = type;
+            this.jointIndex = jointIndex;
         }
     }
 }

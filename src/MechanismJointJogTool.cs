@@ -58,7 +58,7 @@ namespace ValleTia.ObjectToolControls
         Mechanism _selExtMech;
         SliderEx _sliderExtAxis;
         bool _isLockedTcp;
-        JointType _jointType;
+        JointType _extJointType;
         bool _bExtPrismatic;
         /// <summary>
         /// Stays 1-based because it is parsed from the "name:Jn" combo text. Subtract one when
@@ -122,14 +122,14 @@ namespace ValleTia.ObjectToolControls
         /// controllers are ignored.
         /// </summary>
         private void VcManager_ExecutionStateChanged(
-            ABB.Robotics.RobotStudio.Stations.RsIrc5Controller arg1,
-            RobotStudio.Services.RobApi.RobControllerExecutionState arg2
+            ABB.Robotics.RobotStudio.Stations.RsIrc5Controller changedController,
+            RobotStudio.Services.RobApi.RobControllerExecutionState executionState
         ) {
             if (_mechanism is object && _mechanism.Task is object) {
                 var controller = _mechanism.Task.Parent as ABB.Robotics.RobotStudio.Stations.RsIrc5Controller;
-                if (controller is object && arg1 == controller) {
+                if (controller is object && changedController == controller) {
                     this.Enabled =
-                        arg2 == RobotStudio.Services.RobApi.RobControllerExecutionState.Stopped;
+                        executionState == RobotStudio.Services.RobApi.RobControllerExecutionState.Stopped;
                 }
             }
         }
@@ -255,7 +255,7 @@ namespace ValleTia.ObjectToolControls
         /// </summary>
         private void BuildControls()
         {
-            int offsetY = RobotStudio.API.Internal.DpiSupport.Adjust(10);
+            int marginX = RobotStudio.API.Internal.DpiSupport.Adjust(10);
             int numJoints = 0;
 
             int yOffset = 10;
@@ -287,8 +287,8 @@ namespace ValleTia.ObjectToolControls
                 int localIndex = GetJointIndexFromSliderIndex(_joints.Count);
                 SliderEx slider = new SliderEx();
                 this.Controls.Add(slider);
-                slider.Location = new Point(offsetY, yOffset);
-                slider.Width = this.ClientSize.Width - offsetY * 2;
+                slider.Location = new Point(marginX, yOffset);
+                slider.Width = this.ClientSize.Width - marginX * 2;
                 slider.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 slider.ValueChanged += new EventHandler(SliderEx_ValueChanged);
                 slider.BeginDrag += new EventHandler(SliderEx_BeginDrag);
@@ -344,7 +344,7 @@ namespace ValleTia.ObjectToolControls
                 configurationLabel.Height = RobotStudio.API.Internal.DpiSupport.Adjust(16);
                 configurationLabel.TextAlign = ContentAlignment.MiddleLeft;
                 configurationLabel.Text = ObjectToolResource.JJOG_CFG;
-                configurationLabel.Location = new Point(offsetY, yOffset + smallYOffset);
+                configurationLabel.Location = new Point(marginX, yOffset + smallYOffset);
 
                 _labelCfgVal = new Label();
                 this.Controls.Add(_labelCfgVal);
@@ -355,7 +355,7 @@ namespace ValleTia.ObjectToolControls
                 _labelCfgVal.TextAlign = ContentAlignment.MiddleCenter;
                 _labelCfgVal.FlatStyle = FlatStyle.Standard;
                 _labelCfgVal.BorderStyle = BorderStyle.Fixed3D;
-                _labelCfgVal.Location = new Point(offsetY + configurationLabel.Width + 5, yOffset + smallYOffset);
+                _labelCfgVal.Location = new Point(marginX + configurationLabel.Width + 5, yOffset + smallYOffset);
                 yOffset = _labelCfgVal.Location.Y + _labelCfgVal.Height;
             }
 
@@ -368,7 +368,7 @@ namespace ValleTia.ObjectToolControls
             tcpLabel.Height = RobotStudio.API.Internal.DpiSupport.Adjust(16);
             tcpLabel.TextAlign = ContentAlignment.MiddleLeft;
             tcpLabel.Text = ObjectToolResource.JJOG_TCP;
-            tcpLabel.Location = new Point(offsetY, yOffset + smallYOffset);
+            tcpLabel.Location = new Point(marginX, yOffset + smallYOffset);
 
             _labelTcpVal = new Label();
             this.Controls.Add(_labelTcpVal);
@@ -379,7 +379,7 @@ namespace ValleTia.ObjectToolControls
             _labelTcpVal.TextAlign = ContentAlignment.MiddleCenter;
             _labelTcpVal.FlatStyle = FlatStyle.Standard;
             _labelTcpVal.BorderStyle = BorderStyle.Fixed3D;
-            _labelTcpVal.Location = new Point(offsetY + tcpLabel.Width + 5, yOffset + smallYOffset);
+            _labelTcpVal.Location = new Point(marginX + tcpLabel.Width + 5, yOffset + smallYOffset);
             yOffset = _labelTcpVal.Location.Y + _labelTcpVal.Height;
 
             // step size control
@@ -389,7 +389,7 @@ namespace ValleTia.ObjectToolControls
             stepsizeLabel.Anchor = AnchorStyles.Left | AnchorStyles.Top;
             stepsizeLabel.TextAlign = ContentAlignment.MiddleLeft;
             stepsizeLabel.Text = ObjectToolResource.JJOG_STEP;
-            stepsizeLabel.Location = new Point(offsetY, yOffset + smallYOffset);
+            stepsizeLabel.Location = new Point(marginX, yOffset + smallYOffset);
 
             _mechNumStepSize = new NumericTextBox();
             _mechNumStepSize.ShowLabel = false;
@@ -426,7 +426,7 @@ namespace ValleTia.ObjectToolControls
                 extAxesLabel.Text = ObjectToolResource.JJOG_EXTAX;
                 extAxesLabel.Name = "labelExternalAxes";
                 extAxesLabel.TextAlign = ContentAlignment.TopLeft;
-                extAxesLabel.Location = new Point(offsetY, yOffset + smallYOffset);
+                extAxesLabel.Location = new Point(marginX, yOffset + smallYOffset);
                 yOffset = extAxesLabel.Bottom;
 
                 ComboBox combo = new ComboBox();
@@ -434,7 +434,7 @@ namespace ValleTia.ObjectToolControls
                 combo.DropDownStyle = ComboBoxStyle.DropDownList;
                 combo.Name = "comboExtJoints";
                 combo.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                combo.Location = new Point(offsetY, yOffset + smallYOffset);
+                combo.Location = new Point(marginX, yOffset + smallYOffset);
                 combo.TabIndex = controlIndex;
                 controlIndex++;
                 // Adds one entry per joint of each external mechanism, written as "name:Jn" with n
@@ -464,7 +464,7 @@ namespace ValleTia.ObjectToolControls
                 _checkboxLockTCP.Anchor = AnchorStyles.Right | AnchorStyles.Top;
                 // Combo width is computed from the checkbox's auto-sized width, so the checkbox
                 // has to be created and added first.
-                combo.Width = this.ClientSize.Width - _checkboxLockTCP.Width - offsetY * 2 - 4;
+                combo.Width = this.ClientSize.Width - _checkboxLockTCP.Width - marginX * 2 - 4;
                 _checkboxLockTCP.Location = new Point(combo.Right + 4, yOffset + smallYOffset);
                 _checkboxLockTCP.TabIndex = controlIndex;
                 yOffset = Math.Max(combo.Bottom, _checkboxLockTCP.Bottom);
@@ -474,8 +474,8 @@ namespace ValleTia.ObjectToolControls
 
                 _sliderExtAxis = new SliderEx();
                 this.Controls.Add(_sliderExtAxis);
-                _sliderExtAxis.Location = new Point(offsetY, yOffset + smallYOffset);
-                _sliderExtAxis.Width = this.ClientSize.Width - offsetY * 2;
+                _sliderExtAxis.Location = new Point(marginX, yOffset + smallYOffset);
+                _sliderExtAxis.Width = this.ClientSize.Width - marginX * 2;
                 _sliderExtAxis.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 _sliderExtAxis.ValueChanged += new EventHandler(SliderEx_ValueChanged);
                 _sliderExtAxis.BeginDrag += new EventHandler(SliderEx_BeginDrag);
@@ -484,15 +484,14 @@ namespace ValleTia.ObjectToolControls
                 controlIndex++;
                 _sliderExtAxis.Quantity = Quantity.Angle;
                 _sliderExtAxis.IsExtAxis = true;
-                _bExtPrismatic = (_jointType == JointType.Prismatic);
+                _bExtPrismatic = (_extJointType == JointType.Prismatic);
                 _sliderExtAxis.Quantity = _bExtPrismatic ? Quantity.Length : Quantity.Angle;
                 yOffset = _sliderExtAxis.Bottom;
                 _sliderExtAxis.FineTune = false;
 
-                Label emptyLabel = null;
                 // The external slider's stored index is 0. The external joint is addressed through
                 // _extJointNumber, never through this entry's index.
-                _joints.Add(new JointData(_sliderExtAxis, emptyLabel, _jointType, 0)); //Use 0-based index
+                _joints.Add(new JointData(_sliderExtAxis, null, _extJointType, 0)); //Use 0-based index
 
 
                 // Selecting the first entry fires comboExtJoints_SelectedIndexChanged. That sets
@@ -511,10 +510,10 @@ namespace ValleTia.ObjectToolControls
                 if (data.UseOldArmAngleDefinition)
                 {
                     _checkboxShowArmPlanes = new CheckBox();
-                    _checkboxShowArmPlanes.Location = new Point(offsetY, yOffset + smallYOffset);
+                    _checkboxShowArmPlanes.Location = new Point(marginX, yOffset + smallYOffset);
                     _checkboxShowArmPlanes.Name = "checkboxShowArmPlanes";
                     _checkboxShowArmPlanes.Text = ObjectToolResource.SHOW_ARM_PLANES;
-                    _checkboxShowArmPlanes.Width = this.ClientSize.Width / 2 + offsetY * 3;
+                    _checkboxShowArmPlanes.Width = this.ClientSize.Width / 2 + marginX * 3;
                     _checkboxShowArmPlanes.Height = RobotStudio.API.Internal.DpiSupport.Adjust(26);
                     _checkboxShowArmPlanes.TextAlign = ContentAlignment.MiddleLeft;
                     _checkboxShowArmPlanes.Anchor = AnchorStyles.Top | AnchorStyles.Left;
@@ -621,26 +620,26 @@ namespace ValleTia.ObjectToolControls
         /// </summary>
         private void MechanismJointJogTool_SelectionChanged(object sender, EventArgs e)
         {
-            Mechanism mechtemp = null;
+            Mechanism selectedMech = null;
 
             if (this.Selection != null && this.Selection.Length == 1
                     && this.Selection[0] is ProjectObject)
             {
-                mechtemp = Setup.FindDescendantMechanism(this.Selection[0]);
-                if (mechtemp == null || mechtemp.GetJointTypes().Length == 0)
-                    mechtemp = null;
+                selectedMech = Setup.FindDescendantMechanism(this.Selection[0]);
+                if (selectedMech == null || selectedMech.GetJointTypes().Length == 0)
+                    selectedMech = null;
             }
 
             // Rebuilds when the mechanism changes. It also rebuilds when the same mechanism has
             // become multi-axis after the panel was built, so the arm-plane checkbox gets added.
-            if ((mechtemp != null && mechtemp != _mechanism) ||
+            if ((selectedMech != null && selectedMech != _mechanism) ||
                 (_mechanism != null && _mechanism.MultiAxisRobot == true && _bMultiAxisMech == false))
             {
-                UpdateSelectedMechanism(mechtemp);
+                UpdateSelectedMechanism(selectedMech);
             }
             else
             {
-                if (mechtemp == null)
+                if (selectedMech == null)
                     ClearSelectedMechanism();
             }
         }
@@ -683,7 +682,7 @@ namespace ValleTia.ObjectToolControls
         /// Unsubscribe, rebuild and resubscribe must happen in this order. Subscribing before
         /// BuildControls would let events update sliders that do not exist yet.
         /// </summary>
-        private void UpdateSelectedMechanism(Mechanism mtemp)
+        private void UpdateSelectedMechanism(Mechanism mechanism)
         {
             if (_mechanism != null)
                 _mechanism.JointValuesChanged -= Mechanism_JointValuesChanged;
@@ -691,7 +690,7 @@ namespace ValleTia.ObjectToolControls
             if (_selExtMech != null && _hasExternalAxis)
                 _selExtMech.JointValuesChanged -= Mechanism_JointValuesChanged;
 
-            _mechanism = mtemp;
+            _mechanism = mechanism;
             this.Caption = ObjectToolResource.MECHANISM_JOINT_JOG_LABEL + ": " + _mechanism.Name;
 
             try
@@ -809,19 +808,19 @@ namespace ValleTia.ObjectToolControls
         private void comboExtJoints_SelectedIndexChanged(object sender, EventArgs e)
         {
             string strSelMech = (string)((ComboBox)sender).SelectedItem;
-            string[] ss = strSelMech.Split(':');
-            string strMech = ss[0];
-            string strJoint = ss[1];
+            string[] parts = strSelMech.Split(':');
+            string strMech = parts[0];
+            string strJoint = parts[1];
             strJoint = strJoint.Remove(0, 1);
             _extJointNumber = Int32.Parse(strJoint);
 
             _selExtMech = _extMechanisms.Find(m => m.Name == strMech);
             JointType[] extTypes = _selExtMech.GetJointTypes();
-            _jointType = extTypes[_extJointNumber - 1];
-            _bExtPrismatic = (_jointType == JointType.Prismatic);
+            _extJointType = extTypes[_extJointNumber - 1];
+            _bExtPrismatic = (_extJointType == JointType.Prismatic);
             _sliderExtAxis.Quantity = _bExtPrismatic ? Quantity.Length : Quantity.Angle;
             // The external entry is last in _joints; its type sets the slider's step deltas.
-            _joints[_joints.Count - 1] = new JointData(_sliderExtAxis, null, _jointType, 0);
+            _joints[_joints.Count - 1] = new JointData(_sliderExtAxis, null, _extJointType, 0);
             UpdateControls();
 
             // Recomputed on each selection, because only some external mechanisms carry the robot.
@@ -1005,9 +1004,7 @@ namespace ValleTia.ObjectToolControls
 
             if (_hasExternalAxis)
             {
-                double val = _selExtMech.GetJointValues()[_extJointNumber - 1];
-
-                _sliderExtAxis.Value = val;
+                _sliderExtAxis.Value = _selExtMech.GetJointValues()[_extJointNumber - 1];
             }
             _isSetValueAllowed = true;
         }
@@ -1191,15 +1188,14 @@ namespace ValleTia.ObjectToolControls
 
         private async System.Threading.Tasks.Task<bool> TryReachLockedTCP()
         {
-            // get Ext FL
-            Matrix4 matExFl;
+            Matrix4 targetFlangeTf;
 
 
             // When the external axis carries the robot, the target is the saved global flange
             // pose. Otherwise the saved relative pose is applied to the external flange's new
             // pose.
             if (_bExtAxisMovesRobot)
-                matExFl = _SavedFlangeTf;
+                targetFlangeTf = _SavedFlangeTf;
             else
             {
                 int extFLIndex = 0;
@@ -1212,14 +1208,14 @@ namespace ValleTia.ObjectToolControls
                 }
 
                 Flange extFlange = _selExtMech.GetFlanges()[extFLIndex];
-                matExFl = extFlange.Link.Transform.GlobalMatrix * extFlange.Offset * _matMech2ExtFL;
+                targetFlangeTf = extFlange.Link.Transform.GlobalMatrix * extFlange.Offset * _matMech2ExtFL;
             }
 
             // Inverse kinematics expects the target in the mechanism base frame, so the global
             // target is premultiplied by the inverse base transform.
             Matrix4 matBase = _mechanism.Transform.GlobalMatrix;
             matBase.InvertRigid();
-            double[] rgJoints = await _mechanism.CalculateInverseKinematicsAsync(matBase * matExFl, Matrix4.Identity, false);
+            double[] rgJoints = await _mechanism.CalculateInverseKinematicsAsync(matBase * targetFlangeTf, Matrix4.Identity, false);
 
             // No solution means failure. The caller then restores the external axis.
             if (rgJoints == null)
@@ -1303,10 +1299,8 @@ namespace ValleTia.ObjectToolControls
             double baseAngle = 0.0;
             int s1afternode = 0;
 
-            bool brtn = RobotStudio.API.Internal.ControllerHelper.GetArmPlaneInfo(_mechanism,
-                                out refPointP0, out refPointP1, out axis1angle, out baseAngle, out s1afternode);
-
-            if (brtn == false)
+            if (!RobotStudio.API.Internal.ControllerHelper.GetArmPlaneInfo(_mechanism,
+                                out refPointP0, out refPointP1, out axis1angle, out baseAngle, out s1afternode))
                 return;
 
             Color color = Color.FromArgb(100, Color.WhiteSmoke);
