@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ABB.Robotics.Math;
@@ -532,7 +531,7 @@ namespace ValleTia.ObjectToolControls
 
 		#region Methods
 
-		// The focused control as WinForms knows it, in place of User32's GetFocus, which Mono lacks.
+		// The handle of the focused child control, or IntPtr.Zero.
 		internal IntPtr GetFocus()
 		{
 			return ActiveControl != null ? ActiveControl.Handle : IntPtr.Zero;
@@ -588,12 +587,12 @@ namespace ValleTia.ObjectToolControls
 				{
 					// Element 0 is read before the null check, so the check only guards against a
 					// null entry, not an empty result.
-					RsMechanicalUnit lastMech = ctrl.FindMechanicalUnitsByMechanism(m_mechanism)[0];
-					if (lastMech != null)
+					RsMechanicalUnit mechUnit = ctrl.FindMechanicalUnitsByMechanism(m_mechanism)[0];
+					if (mechUnit != null)
 					{
 						// A calibrated base from the virtual controller replaces the station
 						// transform, so IK targets use the controller's view of the base.
-						VcManager.GetCurrentMechUnitCalibPosition(lastMech, out m_mechBase);
+						VcManager.GetCurrentMechUnitCalibPosition(mechUnit, out m_mechBase);
 					}
 					if (m_ArmPlane != null)
 					{
@@ -740,8 +739,7 @@ namespace ValleTia.ObjectToolControls
 			}
 			if (m_mechanism != null && po == m_mechanism.Task)
 			{
-				string s = ObjectToolResource.MECHANISM_LIN_JOG_LABEL;
-				Caption = s + ": " + this.m_mechanism.ToString() + "/" + this.m_mechanism.Task.ActiveTool.Name;
+				Caption = ObjectToolResource.MECHANISM_LIN_JOG_LABEL + ": " + this.m_mechanism.ToString() + "/" + this.m_mechanism.Task.ActiveTool.Name;
 				m_startPos = Tool.Frame.GlobalMatrix;
 				UpdateValues();
 			}
@@ -782,11 +780,11 @@ namespace ValleTia.ObjectToolControls
 				// so the solver gets a flange-relative tool frame.
 				if (!Tool.RobotHold)
 				{
-					// For tools fixed to robot, use frame relative flange.
+					// Stationary tool: use the frame relative to the flange.
 					if (m_mechanism.GetFlanges().Length > 0)
 					{
-						Matrix4 flanceInv = m_mechanism.GetFlanges()[0].GlobalMatrix.Inverse();
-						toolPos = flanceInv * Tool.Frame.GlobalMatrix;
+						Matrix4 flangeInv = m_mechanism.GetFlanges()[0].GlobalMatrix.Inverse();
+						toolPos = flangeInv * Tool.Frame.GlobalMatrix;
 					}
 				}
 
@@ -1257,7 +1255,7 @@ namespace ValleTia.ObjectToolControls
 		{
 			TextBox t = (TextBox)sender;
 
-			if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
+			if (e.KeyCode == Keys.Enter)
 			{
 				if (m_edited)
 				{
@@ -1324,7 +1322,7 @@ namespace ValleTia.ObjectToolControls
 			m_picker = GraphicControl.ActiveGraphicControl.Picker;
 		}
 
-		private void VcManager_ExecutionStateChanged(RsIrc5Controller arg1, RobControllerExecutionState arg2)
+		private void VcManager_ExecutionStateChanged(RsIrc5Controller changedController, RobControllerExecutionState executionState)
 		{
 			// No mechanism selected. No action.
 			if (m_mechanism == null)
@@ -1333,9 +1331,9 @@ namespace ValleTia.ObjectToolControls
 			}
 
 			RsIrc5Controller ctrl = m_mechanism.Task.Parent as RsIrc5Controller;
-			if (ctrl != null && arg1 == ctrl)
+			if (ctrl != null && changedController == ctrl)
 			{
-				this.Enabled = arg2 == RobControllerExecutionState.Enabled;
+				this.Enabled = executionState == RobControllerExecutionState.Enabled;
 			}
 		}
 
