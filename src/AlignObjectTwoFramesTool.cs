@@ -101,10 +101,10 @@ namespace ValleTia.ObjectToolControls
                 foreach (object from in (object[])Selection)
                 {
                     // check if the from object has a transform object and is movable
-                    Transform oFromTrans = GetObjectTransform(from);
-                    if (oFromTrans != null)
+                    Transform oTrans = GetObjectTransform(from);
+                    if (oTrans != null)
                     {
-                        Matrix4 fromMat = oFromTrans.GlobalMatrix;
+                        Matrix4 fromMat = oTrans.GlobalMatrix;
 
                         // relMat is the object's pose relative to the source frame; order matters,
                         // since fromMat * fromInv would give a different result for any rotated
@@ -125,7 +125,7 @@ namespace ValleTia.ObjectToolControls
                         }
                         else
                         {
-                            oFromTrans.GlobalMatrix = newMat;
+                            oTrans.GlobalMatrix = newMat;
                         }
                         // Counted whether the move went through a call above or through the direct
                         // assignment.

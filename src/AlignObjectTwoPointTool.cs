@@ -91,9 +91,9 @@ namespace ValleTia.ObjectToolControls
 
 				// The factor compares both segments projected onto the chosen axis, in the
 				// reference coordinate system.
-				factor = (movePos1-movePos2).Dot(normal) / (refMat.MultiplyPoint(positionControl3.Value) - refMat.MultiplyPoint(positionControl4.Value)).Dot(normal);
+				factor = (movePos1-movePos2).Dot(normal) / (refPos1 - refPos2).Dot(normal);
 
-				factor *= (refMat.MultiplyPoint(positionControl4.Value) - refMat.MultiplyPoint(positionControl3.Value)).Length()/(refPos2 - refPos1).Length(); //Correct the factor
+				factor *= (refPos2 - refPos1).Length()/(refPos2 - refPos1).Length(); //Correct the factor
             }
 			// Only Mechanism and Conveyor items are moved; any other selected item is skipped.
 			IEnumerator enu = ((object[])base.Selection).GetEnumerator();
@@ -200,18 +200,18 @@ namespace ValleTia.ObjectToolControls
 			if (!(checkBoxX.Checked || checkBoxY.Checked || checkBoxZ.Checked))
 				return false;
 
-			Vector3 refPos1 = positionControl1.Value;
-			Vector3 refPos2 = positionControl2.Value;
-			Vector3 movePos1 = positionControl3.Value;
-			Vector3 movePos2 = positionControl4.Value;
+			Vector3 movePos1 = positionControl1.Value;
+			Vector3 movePos2 = positionControl2.Value;
+			Vector3 refPos1 = positionControl3.Value;
+			Vector3 refPos2 = positionControl4.Value;
 			// Each point in the first pair must differ from its partner in the second pair,
 			// compared as raw control values before any reference transform.
-			if (refPos1.AlmostEquals(movePos1))
+			if (movePos1.AlmostEquals(refPos1))
 				return false;
-			if (refPos2.AlmostEquals(movePos2))
+			if (movePos2.AlmostEquals(refPos2))
 				return false;
 			// The third and fourth points give the divisor in Execute, so they must differ too.
-			if (movePos1.AlmostEquals(movePos2))
+			if (refPos1.AlmostEquals(refPos2))
 				return false;
 			return true;
 		}

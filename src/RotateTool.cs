@@ -301,27 +301,27 @@ namespace ValleTia.ObjectToolControls
                 initialPos.Translation = this.positionControlBasePos.Value;
                 // Positions are entered in the current reference frame, so they are converted to
                 // global coordinates before they are used as pivot and axis.
-                Matrix4 initialPosParent = refCoordSys.Current.GetGlobalMatrixFromReference(initialPos);
+                Matrix4 initialPosGlobal = refCoordSys.Current.GetGlobalMatrixFromReference(initialPos);
 
                 Matrix4 endPos = ABB.Robotics.Math.Matrix4.Identity;
                 endPos.Translation = this.positionControlEndPos.Value;
-                Matrix4 endPosParent = refCoordSys.Current.GetGlobalMatrixFromReference(endPos);
+                Matrix4 endPosGlobal = refCoordSys.Current.GetGlobalMatrixFromReference(endPos);
 
                 // get vector
-                ABB.Robotics.Math.Vector3 axis = endPosParent.Translation - initialPosParent.Translation;
+                ABB.Robotics.Math.Vector3 axis = endPosGlobal.Translation - initialPosGlobal.Translation;
                 // If both points coincide the axis has zero length, and what Normalize does with a
                 // zero vector decides the resulting rotation.
                 axis.Normalize();
 
-                result.Rotate(initialPosParent.Translation, axis, angle);
+                result.Rotate(initialPosGlobal.Translation, axis, angle);
             }
             else
             {
                 // Let's transform the RotationCenter
                 Matrix4 initialPos = ABB.Robotics.Math.Matrix4.Identity;
                 initialPos.Translation = this.positionControlBasePos.Value;
-                Matrix4 initialPosParent = refCoordSys.Current.GetGlobalMatrixFromReference(initialPos);
-                result.Rotate(initialPosParent.Translation, GetSelectedAxis(), angle);
+                Matrix4 initialPosGlobal = refCoordSys.Current.GetGlobalMatrixFromReference(initialPos);
+                result.Rotate(initialPosGlobal.Translation, GetSelectedAxis(), angle);
             }
             return result;
         }

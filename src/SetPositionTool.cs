@@ -103,15 +103,15 @@ namespace ValleTia.ObjectToolControls
             ABB.Robotics.Math.Vector3 v = newPosGlobal - m4Object.Translation;
             // The circle radius is a fifth of the move distance, never below 0.1; for example a
             // 2.0 move gives 0.4, and a 0.3 move gives 0.1.
-            double translationLength = v.Length() * 0.2;
-            if (translationLength < 0.1)
+            double radius = v.Length() * 0.2;
+            if (radius < 0.1)
             {
-                translationLength = 0.1;
+                radius = 0.1;
             }
             temporaryGfx.Add(
                 activeControl.TemporaryGraphics.DrawCircle(
                     m4Result,
-                    translationLength, 2, Color.Red));
+                    radius, 2, Color.Red));
 
             // Only graphic components get a ghost preview; other transformable objects show just
             // the line and circle.
@@ -200,8 +200,7 @@ namespace ValleTia.ObjectToolControls
             localMatrix.EulerZYX = this.orientationControl.Value;
 
             // adjust orientation and local position
-            Matrix4 result = refCoordSys.Current.GetGlobalMatrixFromReference(localMatrix);                        
-            return result;
+            return refCoordSys.Current.GetGlobalMatrixFromReference(localMatrix);
         }
 
         private System.ComponentModel.IContainer components;
