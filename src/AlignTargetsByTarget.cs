@@ -54,11 +54,11 @@ namespace ValleTia.ObjectToolControls
 
             // Drop-down scope comes from the first selected target only; with no target selected
             // the default scope stays.
-            RsTarget station = m_selectedObjects.OfType<RsTarget>().FirstOrDefault();
+            RsTarget firstTarget = m_selectedObjects.OfType<RsTarget>().FirstOrDefault();
 
-            if (station != null)
+            if (firstTarget != null)
             {
-                this.objectSelectionControl1.AddDropDownScope(station.ContainingProject);
+                this.objectSelectionControl1.AddDropDownScope(firstTarget.ContainingProject);
             }
             
             System.Resources.ResourceManager resourceManager = new System.Resources.ResourceManager(typeof(AlignTargetsByTarget));
@@ -191,29 +191,28 @@ namespace ValleTia.ObjectToolControls
 
             // The reference axis is read once; every target is aligned to this same world
             // direction.
-            ABB.Robotics.Math.Vector3 vector = GetVectorByStringID(matrix, firstAxis);
+            ABB.Robotics.Math.Vector3 referenceAxis = GetVectorByStringID(matrix, firstAxis);
             // Each selected object is cast to IHasTransform; anything else in the captured
             // selection throws here.
-            foreach (IHasTransform SelectedObject in m_selectedObjects)
+            foreach (IHasTransform target in m_selectedObjects)
             {
-                ABB.Robotics.Math.Matrix4 mTarget = SelectedObject.Transform.GlobalMatrix;
+                ABB.Robotics.Math.Matrix4 mTarget = target.Transform.GlobalMatrix;
                 if (customCheckBoxLock.Checked)
                 {
                     ABB.Robotics.Math.Vector3 lockVec = GetVectorByStringID(mTarget, secondAxis);
-                    ABB.Robotics.Math.Vector3 alignVec = GetVectorByStringID(mTarget, firstAxis);
                     // Plane through the origin normal to the target's locked axis; projecting the
                     // reference axis onto it gives the part of it that keeps the locked axis
                     // unchanged.
-                    ABB.Robotics.Math.Plane temp = new Plane(lockVec, new Vector3(0, 0, 0));
+                    ABB.Robotics.Math.Plane lockPlane = new Plane(lockVec, Vector3.ZeroVector);
                     // If the reference axis is parallel to the locked axis the projection is zero
                     // length and the normalised result is not a usable direction.
-                    Vector3 newLockVec = temp.ProjectPoint(vector);
-                    newLockVec.Normalize();
+                    Vector3 newAlignVec = lockPlane.ProjectPoint(referenceAxis);
+                    newAlignVec.Normalize();
 
                     // The projected vector becomes the aligned axis, so it meets the reference
                     // only as closely as the lock allows.
                     mTarget = CreateRightHandedMatrixFromTwoAxis(lockVec,
-                                                            newLockVec,
+                                                            newAlignVec,
                                                             mTarget.t,
                                                             secondAxis,
                                                             firstAxis);
@@ -221,9 +220,9 @@ namespace ValleTia.ObjectToolControls
                 }
                 else
                 {
-                    mTarget = AlignMatrix(mTarget, vector, firstAxis);
+                    mTarget = AlignMatrix(mTarget, referenceAxis, firstAxis);
                 }
-                SelectedObject.Transform.GlobalMatrix = mTarget;
+                target.Transform.GlobalMatrix = mTarget;
             }
         }
 
@@ -259,15 +258,15 @@ namespace ValleTia.ObjectToolControls
                 // Set Z-axis by computing the cross product of alignAxis(X) and lockAxis(Y) 
                 if (alignAxis == "X")
                 {
-                    Vector3 Xaxis = alignVec.Cross(lockVec);
-                    Xaxis.Normalize();
-                    matrix = new Matrix4(new Vector4(alignVec, 0), new Vector4(lockVec, 0), new Vector4(Xaxis, 0), translation);
+                    Vector3 Zaxis = alignVec.Cross(lockVec);
+                    Zaxis.Normalize();
+                    matrix = new Matrix4(new Vector4(alignVec, 0), new Vector4(lockVec, 0), new Vector4(Zaxis, 0), translation);
                 }
                 else // Set X-axis by computing the cross product of lockAxis(Y) and alignAxis(Z) 
                 {
-                    Vector3 Zaxis = lockVec.Cross(alignVec);
-                    Zaxis.Normalize();
-                    matrix = new Matrix4(new Vector4(Zaxis, 0), new Vector4(lockVec, 0), new Vector4(alignVec, 0), translation);
+                    Vector3 Xaxis = lockVec.Cross(alignVec);
+                    Xaxis.Normalize();
+                    matrix = new Matrix4(new Vector4(Xaxis, 0), new Vector4(lockVec, 0), new Vector4(alignVec, 0), translation);
                 }
             }
             else if (lockAxis == "Z")
@@ -363,8 +362,6 @@ namespace ValleTia.ObjectToolControls
 
         private void ValidateSelection()
         {
-            
-            object[] selection = Selection;
         }
 
         private void customCheckBoxLock_CheckedChanged(object sender, EventArgs e)
