@@ -134,7 +134,7 @@ namespace ValleTia.ObjectToolControls
         private void ProjectObject_ProjectObjectChanged(object sender, ProjectObjectChangedEventArgs e)
         {
             var changedWobj = e.ChangedObject as RsWorkObject;
-            var changedTool = e.ChangedObject as ConveyorConnection;
+            var changedConnection = e.ChangedObject as ConveyorConnection;
             var changedLayout = e.ChangedObject as ConveyorLayout;
 
             if (changedWobj != null)
@@ -142,8 +142,8 @@ namespace ValleTia.ObjectToolControls
                 // If the workobject is moved the selector may be outdated.
                 UpdateWobjSelector();
             }
-            else if (changedTool != null
-                && changedTool.Parent == _cnv)
+            else if (changedConnection != null
+                && changedConnection.Parent == _cnv)
             {
                 UpdateConnectionSelector();
             }
@@ -181,7 +181,7 @@ namespace ValleTia.ObjectToolControls
                     && wobjSelector.Items.Contains(lastSelectedWorkObject))
                     wobjSelector.SelectedItem = lastSelectedWorkObject;
                 else if (wobjSelector.Items.Count == 1)
-                    wobjSelector.SelectedItem = (RsWorkObject)wobjSelector.Items[0];
+                    wobjSelector.SelectedItem = wobjSelector.Items[0];
             }
 
             UpdateSliderLimits();

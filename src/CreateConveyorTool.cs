@@ -143,18 +143,16 @@ namespace ValleTia.ObjectToolControls
 
         private async void CreateConveyorTool_Apply(object sender, EventArgs e)
         {
-            bool create = false;
-            if (_conveyor == null)
-                create = true;
+            bool create = _conveyor == null;
 
             // Before the builder runs, the world position of every existing connection is saved by
             // connection, so it can be mapped back to a travel offset on the rebuilt conveyor
             // afterwards.
-            Dictionary<ConveyorConnection, Vector3> dictionary = new Dictionary<ConveyorConnection, Vector3>();
+            Dictionary<ConveyorConnection, Vector3> savedPositions = new Dictionary<ConveyorConnection, Vector3>();
             if (!create)
             {
                 foreach (ConveyorConnection cnvConn in _conveyor.Layout.ConveyorConnections)
-                    dictionary.Add(cnvConn, cnvConn.Transform.GlobalMatrix.Translation);
+                    savedPositions.Add(cnvConn, cnvConn.Transform.GlobalMatrix.Translation);
             }
             // build the new/updated conveyor
             Conveyor res = BuildConveyor();
@@ -170,9 +168,9 @@ namespace ValleTia.ObjectToolControls
                 foreach (ConveyorConnection conn in res.Layout.ConveyorConnections)
                 {
                     // This assumes the rebuilt conveyor keeps the same connection objects; a
-                    // connection not saved in the dictionary would throw a KeyNotFoundException
+                    // connection not in savedPositions would throw a KeyNotFoundException
                     // here.
-                    double travelOffset = res.GetTravelDistance(dictionary[conn]);
+                    double travelOffset = res.GetTravelDistance(savedPositions[conn]);
                     // On a linear belt the closest travel point is clamped to the range 0 to
                     // BeltRange. For example, with a belt shortened to 500 and a saved point
                     // projecting to 620, the offset becomes 500.
