@@ -27,8 +27,7 @@ namespace ValleTia.ObjectToolControls
 
             // Places radioButton2 18 pixels past the width of radioButton1 on the same row. For
             // example, a width of 90 puts it at X = 108.
-            Point p = new Point(radioButton1.Size.Width + 18, radioButton2.Location.Y);
-            radioButton2.Location = p;
+            radioButton2.Location = new Point(radioButton1.Size.Width + 18, radioButton2.Location.Y);
 
             //
             // Initialize the array of points
@@ -101,7 +100,7 @@ namespace ValleTia.ObjectToolControls
                     for (int Index = 0; Index < 3; Index++)
                     {
                         bPointsAreClicked[Index] = false;
-                        positionControls[Index].Value = new Vector3(0, 0, 0);
+                        positionControls[Index].Value = Vector3.ZeroVector;
                     }
                 }
                 finally
@@ -235,9 +234,9 @@ namespace ValleTia.ObjectToolControls
 
         private void ClearTempGfx()
         {
-            foreach (TemporaryGraphic v in m_TempGfx) 
+            foreach (TemporaryGraphic gfx in m_TempGfx) 
             {
-                v.Delete();
+                gfx.Delete();
             }
             m_TempGfx.Clear();
         }

@@ -155,7 +155,7 @@ namespace ValleTia.ObjectToolControls
             this.NeedsSelection = true;
             this.ShowApplyButton = true;
             this.ShowCloseButton = true;
-            this.Apply += new System.EventHandler(this.TargetNormalToSurfaceTool_Apply);
+            this.Apply += new System.EventHandler(this.FrameNormalToSurfaceTool_Apply);
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             this.flowLayoutPanel2.ResumeLayout(false);

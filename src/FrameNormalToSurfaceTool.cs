@@ -34,7 +34,7 @@ namespace ValleTia.ObjectToolControls
         /// Applies the alignment to every selected Frame or RsTarget. Targets for which no normal
         /// is found are logged and left unchanged, and the loop carries on with the rest.
         /// </summary>
-        private void TargetNormalToSurfaceTool_Apply(object sender, EventArgs e)
+        private void FrameNormalToSurfaceTool_Apply(object sender, EventArgs e)
         {
             if (this.objectSelectionControl1.SelectedObject == null)
             {
@@ -56,19 +56,19 @@ namespace ValleTia.ObjectToolControls
             try
             {
 
-                foreach (object l in this.Selection)
+                foreach (object obj in this.Selection)
                 {
                     // A non-frame item aborts the loop. Items already moved before it stay moved,
                     // inside the same undo step.
-                    if (!(l is ABB.Robotics.RobotStudio.Stations.Frame) && !(l is RsTarget))
+                    if (!(obj is ABB.Robotics.RobotStudio.Stations.Frame) && !(obj is RsTarget))
                     {
                         throw new System.InvalidOperationException("Object in selection must be either Frame or RsTarget");
                     }
-                    IHasTransform target = (IHasTransform)l;
+                    IHasTransform target = (IHasTransform)obj;
 
                     // The surface is queried from the frame's current global origin, so the
                     // closest point and normal depend on where the frame sits now.
-                    ABB.Robotics.Math.Vector3 p1 = target.Transform.GlobalMatrix.Translation;
+                    ABB.Robotics.Math.Vector3 origin = target.Transform.GlobalMatrix.Translation;
                     ABB.Robotics.Math.Vector3 normal = new Vector3();
                     ABB.Robotics.Math.Vector3 closestPoint = new Vector3();
 
@@ -76,12 +76,12 @@ namespace ValleTia.ObjectToolControls
 
                     if (face != null)
                     {
-                        gotNormal = face.GetNormalToSurface(p1, out closestPoint, out normal);
+                        gotNormal = face.GetNormalToSurface(origin, out closestPoint, out normal);
                     }
                     else if (faceOwner != null)
                     {
                         ABB.Robotics.RobotStudio.Stations.Face targetFace;
-                        gotNormal = faceOwner.TryGetNormalToSurface(p1, out closestPoint, out normal, out targetFace);
+                        gotNormal = faceOwner.TryGetNormalToSurface(origin, out closestPoint, out normal, out targetFace);
                     }
 
                     if (gotNormal)
@@ -117,25 +117,25 @@ namespace ValleTia.ObjectToolControls
             // Works on a copy of the global matrix and writes it back once at the end. The frame
             // therefore never shows a half-rotated state.
             ABB.Robotics.Math.Matrix4 matNew = frame.Transform.GlobalMatrix;
-            ABB.Robotics.Math.Vector3 v1 = matNew.Translation;
-            ABB.Robotics.Math.Vector3 v1a = getSelectedAxisVector(matNew);  // Align this axis to the normal
+            ABB.Robotics.Math.Vector3 origin = matNew.Translation;
+            ABB.Robotics.Math.Vector3 alignAxis = getSelectedAxisVector(matNew);  // Align this axis to the normal
 
             double dAngle;
             // A false return with a nonzero angle means the axis is antiparallel to the normal,
             // which is a half turn. Parallel returns false with angle 0, and the matrix is kept.
-            if (!AlignVectorOfMatrixToVector(v1a, normal, v1, ref matNew, out dAngle) && dAngle != 0.0)
+            if (!AlignVectorOfMatrixToVector(alignAxis, normal, origin, ref matNew, out dAngle) && dAngle != 0.0)
             {
                 // For a half turn, the rotation axis has to be perpendicular to the selected axis.
                 // The frame's x axis works unless it is itself along the normal, which happens
                 // when x was the chosen axis.
-                ABB.Robotics.Math.Vector3 rotY = new Vector3(matNew.x.x, matNew.x.y, matNew.x.z);
+                ABB.Robotics.Math.Vector3 halfTurnAxis = new Vector3(matNew.x.x, matNew.x.y, matNew.x.z);
                 // The selected axis points opposite to the normal, so turn it 180 degrees about another axis
-                if (Math.Abs(v1a.Dot(rotY)).AlmostEquals(1.0))
+                if (Math.Abs(alignAxis.Dot(halfTurnAxis)).AlmostEquals(1.0))
                 {
                     // x axis is aligned with normal, rotate about the y axis instead.
-                    rotY = new Vector3(matNew.y.x, matNew.y.y, matNew.y.z);
+                    halfTurnAxis = new Vector3(matNew.y.x, matNew.y.y, matNew.y.z);
                 }
-                matNew.Rotate(v1, rotY, Math.PI);
+                matNew.Rotate(origin, halfTurnAxis, Math.PI);
             }
             // update targetpostion to the closest pos
 
@@ -145,8 +145,7 @@ namespace ValleTia.ObjectToolControls
                 // The offset is signed along the normal. For example, closest point (0,0,0),
                 // normal (0,0,1) and value 5 place the origin at (0,0,5), and -5 places it below
                 // the surface.
-                double vectorFromPointNormal = numericTextBox1.Value;
-                targetPos += normal * vectorFromPointNormal;
+                targetPos += normal * numericTextBox1.Value;
                 matNew.t.x = targetPos.x;
                 matNew.t.y = targetPos.y;
                 matNew.t.z = targetPos.z;
@@ -162,34 +161,34 @@ namespace ValleTia.ObjectToolControls
         /// </summary>
         private Vector3 getSelectedAxisVector(Matrix4 mat)
         {
-            Vector3 v1a = new Vector3(0, 0, 0);  // Align this axis to the normal
+            Vector3 axis = Vector3.ZeroVector;  // Align this axis to the normal
 
             if (radioButton_posX.Checked)
             {
-                v1a = new Vector3(mat.x.x, mat.x.y, mat.x.z);
+                axis = new Vector3(mat.x.x, mat.x.y, mat.x.z);
             }
             else if (radioButton_negX.Checked)
             {
-                v1a = new Vector3(-mat.x.x, -mat.x.y, -mat.x.z);
+                axis = new Vector3(-mat.x.x, -mat.x.y, -mat.x.z);
             }
             else if (radioButton_posY.Checked)
             {
-                v1a = new Vector3(mat.y.x, mat.y.y, mat.y.z);
+                axis = new Vector3(mat.y.x, mat.y.y, mat.y.z);
             }
             else if (radioButton_negY.Checked)
             {
-                v1a = new Vector3(-mat.y.x, -mat.y.y, -mat.y.z);
+                axis = new Vector3(-mat.y.x, -mat.y.y, -mat.y.z);
             }
             else if (radioButton_posZ.Checked)
             {
-                v1a = new Vector3(mat.z.x, mat.z.y, mat.z.z);
+                axis = new Vector3(mat.z.x, mat.z.y, mat.z.z);
             }
             else if (radioButton_negZ.Checked)
             {
-                v1a = new Vector3(-mat.z.x, -mat.z.y, -mat.z.z);
+                axis = new Vector3(-mat.z.x, -mat.z.y, -mat.z.z);
 
             }
-            return v1a;
+            return axis;
         }
 
         /// <summary>
@@ -201,23 +200,23 @@ namespace ValleTia.ObjectToolControls
         private bool AlignVectorOfMatrixToVector(Vector3 vAlign, Vector3 vTarget, Vector3 vRotPos, ref Matrix4 matAlign, out double dAngle)
         {
 
-            Vector3 vright = vTarget;
-            Vector3 vforward = vAlign;
-            vright.Normalize();
-            vforward.Normalize();
+            Vector3 targetDir = vTarget;
+            Vector3 alignDir = vAlign;
+            targetDir.Normalize();
+            alignDir.Normalize();
 
-            if (vforward.AlmostEquals(vright) || vforward.AlmostEquals(-vright))
+            if (alignDir.AlmostEquals(targetDir) || alignDir.AlmostEquals(-targetDir))
             {
-                dAngle = vforward.AlmostEquals(-vright) ? Math.PI : 0;
+                dAngle = alignDir.AlmostEquals(-targetDir) ? Math.PI : 0;
                 return false;
             }
 
-            Vector3 up = vforward.Cross(vright);
-            up.Normalize();
+            Vector3 rotationAxis = alignDir.Cross(targetDir);
+            rotationAxis.Normalize();
 
-            dAngle = vforward.Angle(vright);
+            dAngle = alignDir.Angle(targetDir);
 
-            matAlign.Rotate(vRotPos, up, dAngle);
+            matAlign.Rotate(vRotPos, rotationAxis, dAngle);
             matAlign.Clean();
 
             return true;
