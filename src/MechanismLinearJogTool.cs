@@ -809,8 +809,8 @@ namespace ValleTia.ObjectToolControls
 
 		private async Task<bool> DoDeltaMove()
 		{
-			double l = (ModifierKeys & Keys.Shift) == Keys.Shift ? 10 * m_deltaMove : m_deltaMove;
-			double r = (ModifierKeys & Keys.Shift) == Keys.Shift ? 10 * m_deltaMoveR : m_deltaMoveR;
+			double linearStep = (ModifierKeys & Keys.Shift) == Keys.Shift ? 10 * m_deltaMove : m_deltaMove;
+			double angularStep = (ModifierKeys & Keys.Shift) == Keys.Shift ? 10 * m_deltaMoveR : m_deltaMoveR;
 			double armAngle = 0;
 			if (m_bMultiAxisMech && !String.IsNullOrEmpty(textBox_ArmAngle.Text))
 			{
@@ -831,24 +831,24 @@ namespace ValleTia.ObjectToolControls
 				// Example: with a 1 mm step, three ticks give m_accDelta of 1, 2 and 3 mm along
 				// the reference X axis from the start pose; holding Shift makes each addition 10
 				// times larger.
-				case "X": m_accDelta += l;
+				case "X": m_accDelta += linearStep;
 					endMatrix.Translate(m_accDelta * new Vector3(referenceSystem.x));
 					break;
-				case "Y": m_accDelta += l;
+				case "Y": m_accDelta += linearStep;
 					endMatrix.Translate(m_accDelta * new Vector3(referenceSystem.y));
 					break;
-				case "Z": m_accDelta += l;
+				case "Z": m_accDelta += linearStep;
 					endMatrix.Translate(m_accDelta * new Vector3(referenceSystem.z));
 					break;
-				case "RX": m_accDelta += r;
+				case "RX": m_accDelta += angularStep;
 					// Rotation turns about the start position around the chosen reference axis, so
 					// the tool point stays fixed while its orientation changes.
 					endMatrix.Rotate(startMatrix.Translation, new Vector3(referenceSystem.x), m_accDelta);
 					break;
-				case "RY": m_accDelta += r;
+				case "RY": m_accDelta += angularStep;
 					endMatrix.Rotate(startMatrix.Translation, new Vector3(referenceSystem.y), m_accDelta);
 					break;
-				case "RZ": m_accDelta += r;
+				case "RZ": m_accDelta += angularStep;
 					endMatrix.Rotate(startMatrix.Translation, new Vector3(referenceSystem.z), m_accDelta);
 					break;
 				case "ArmAngle":
