@@ -169,24 +169,27 @@ namespace ValleTia.ObjectToolControls
 			if( p12.AlmostEquals( p32 ) ) return false;
 			if( p22.AlmostEquals( p32 ) ) return false;
 
-			Vector3 v1 = p21 - p11;
-			Vector3 v2 = p31 - p11;
-			v1.Normalize();
-			v2.Normalize();
-			// Rejects a triple whose two edge directions are parallel or anti-parallel, i.e. the
-			// three points lie on one line and do not define a plane. Both vectors are unit length
-			// here, so the dot product is the cosine of the angle between them; 0.999999
-			// corresponds to an angle of roughly 0.08 degrees.
-			if( System.Math.Abs( v1.Dot( v2 ) ) > 0.999999 ) return false;
+			if( AreCollinear( p11, p21, p31 ) ) return false;
 
 			// The same non-collinearity test, applied to the second point of each pair.
-			v1 = p22 - p12;
-			v2 = p32 - p12;
-			v1.Normalize();
-			v2.Normalize();
-			if( System.Math.Abs( v1.Dot( v2 ) ) > 0.999999 ) return false;
+			if( AreCollinear( p12, p22, p32 ) ) return false;
 
 			return true;
+		}
+
+		/// <summary>
+		/// True for a triple whose two edge directions are parallel or anti-parallel, i.e. the
+		/// three points lie on one line and do not define a plane.
+		/// </summary>
+		internal static bool AreCollinear( Vector3 p1, Vector3 p2, Vector3 p3 )
+		{
+			Vector3 v1 = p2 - p1;
+			Vector3 v2 = p3 - p1;
+			v1.Normalize();
+			v2.Normalize();
+			// Both vectors are unit length here, so the dot product is the cosine of the angle
+			// between them; 0.999999 corresponds to an angle of roughly 0.08 degrees.
+			return System.Math.Abs( v1.Dot( v2 ) ) > 0.999999;
 		}
 
 		private void InitializeComponent() {

@@ -221,11 +221,7 @@ namespace ValleTia.ObjectToolControls
                 return false;
             }
             // Points on one straight line span no plane.
-            Vector3 v1 = point2 - point1;
-            Vector3 v2 = point3 - point1;
-            v1.Normalize();
-            v2.Normalize();
-            if (Math.Abs(v1.Dot(v2)) > 0.999999) {
+            if (AlignObjectThreePointTool.AreCollinear(point1, point2, point3)) {
                 return false;
             }
 
